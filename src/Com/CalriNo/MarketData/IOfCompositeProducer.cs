@@ -1,0 +1,7 @@
+namespace Com.CalriNo.MarketData
+{
+    internal interface IOfCompositeProducer
+    {
+        Level1OfComposite GetOfCompositeForLevel1(double price);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Com.CalriNo.Util
+{
+    internal interface OverridesToString
+    {
+        string GetToString { get; }
+    }
+}
