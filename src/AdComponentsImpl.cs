@@ -231,7 +231,7 @@ namespace Com.AuctionDashboard.NinjaScript
         protected SessionData.CumDelta  CumDelta { get; private set; }
         protected AdIndicator           Ad { get; private set; }
         protected object                MarketDataTreeLock { get { return Ad.AdMarketData.MarketDataTreeLock; } }
-        protected AdSettings            AdProps { get { return Ad.AdProps; } }
+        protected Com.AuctionDashboard.AdSettings AdProps { get { return Ad.AdProps; } }
 
         internal AdCumDelta(AdIndicator ad, SessionData.CumDelta cumDelta)
         {

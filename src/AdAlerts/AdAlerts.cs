@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Com.AuctionDashboard.Resources;
 using Com.AuctionDashboard.UI.Forms;
-using Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
+using static Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
 using Com.CalriNo.MarketData;
 using Com.CalriNo.Util;
 using Microsoft.Win32;

@@ -3,9 +3,6 @@
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 using NinjaTrader.Indicator;
-using Com.AuctionDashboard.Data;
-using Com.AuctionDashboard.UI.Rendering;
-using Com.AuctionDashboard.Common;
 using Com.AuctionDashboard.Resources;
 
 #endregion

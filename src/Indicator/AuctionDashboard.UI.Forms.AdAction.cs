@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
-using Com.AuctionDashboard.Common;
 #endregion
 
 namespace Com.AuctionDashboard.UI.Forms

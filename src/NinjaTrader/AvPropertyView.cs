@@ -9,7 +9,7 @@ using System.Drawing;
 using System.Reflection;
 using NinjaTrader.Indicator;
 using Com.AuctionDashboard.UI;
-using Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
+using static Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
 #endregion
 
 namespace Com.AuctionDashboard

@@ -5,9 +5,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using NinjaTrader.Indicator;
-using Com.AuctionDashboard.AdClientDebugger;
+using static Com.AuctionDashboard.AdClientDebugger;
 using Com.CalriNo.Util;
-using Com.AuctionDashboard.Common;
 using Com.AuctionDashboard.Resources;
 
 #endregion

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using Com.AuctionDashboard.UI.Forms;
 using Com.AuctionDashboard.UI;
-using Com.AuctionDashboard.UI.Forms.AdActions;
+using static Com.AuctionDashboard.UI.Forms.AdActions;
 using Com.AuctionDashboard.Resources;
 using Com.CalriNo.MarketData;
 using Com.CalriNo.UI.Forms;

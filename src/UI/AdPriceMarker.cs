@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Xml.Serialization;
-using Com.AuctionDashboard.Settings;
 using Com.CalriNo.TickUpDownVolume;
 using NinjaTrader.Gui.Design;
 using NinjaTrader.Indicator;

@@ -12,8 +12,8 @@ using Com.CalriNo.TickUpDownVolume;
 using Com.CalriNo.MarketData;
 using Com.AuctionDashboard.Resources;
 using Com.AuctionDashboard.UI.Forms;
-using Com.AuctionDashboard.UI.Forms.AdActions;
-using Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
+using static Com.AuctionDashboard.UI.Forms.AdActions;
+using static Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
 
 namespace Com.AuctionDashboard.UI
 {

@@ -4,8 +4,6 @@ using System.Reflection;
 using Com.AuctionDashboard;
 using Com.AuctionDashboard.UI;
 using Com.AuctionDashboard.UI.Forms;
-using Com.AuctionDashboard.UI.Layout;
-using Com.AuctionDashboard.Common;
 using Com.AuctionDashboard.Resources;
 using Com.CalriNo.Util;
 

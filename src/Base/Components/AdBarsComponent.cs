@@ -12,7 +12,6 @@ using Com.CalriNo.MarketData;
 using Com.AuctionDashboard.UI.Forms;
 using Com.AuctionDashboard.Strategies;
 using Com.CalriNo.Util;
-using Com.CalriNo.Debug;
 using System.Windows.Forms;
 
 namespace Com.AuctionDashboard.UI

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Com.CalriNo.Util;
 using Com.CalriNo.TickUpDownVolume;
 using Com.CalriNo.MarketData;
-using Com.CalriNo.Text;
 using Com.AuctionDashboard.UI;
 
 #endregion Using

@@ -22,6 +22,10 @@ using NinjaTrader.Cbi;
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 using NinjaTrader.Gui.SuperDom;
+using AdAlerts = Com.AuctionDashboard.UI.AdAlerts;
+using AdCumDeltas = Com.AuctionDashboard.UI.AdCumDeltas;
+using AdSessionProfiles = Com.AuctionDashboard.UI.AdSessionProfiles;
+using AdSettings = Com.AuctionDashboard.AdSettings;
 
 namespace NinjaTrader.Indicator
 {

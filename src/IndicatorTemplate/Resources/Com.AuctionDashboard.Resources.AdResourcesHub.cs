@@ -8,9 +8,6 @@ using NinjaTrader.Cbi;
 using NinjaTrader.Gui.Chart;
 using NinjaTrader.Data;
 
-using Com.CalriNo.GuiExtension;
-using Com.CalriNo.DataExtension;
-using Com.CalriNo.Cbi;
 using Com.CalriNo.MarketData;
 
 using Com.AuctionDashboard;

@@ -6,9 +6,6 @@ using NinjaTrader.Gui.Chart;
 using NinjaTrader.Data;
 
 using Com.CalriNo.TickUpDownVolume;
-using Com.CalriNo.GuiExtension;
-using Com.CalriNo.DataExtension;
-using Com.CalriNo.Cbi;
 using Com.CalriNo.MarketData;
 using Com.AuctionDashboard;
 using Com.AuctionDashboard.Resources;

@@ -1,19 +1,14 @@
 using System;
 using System.Linq;
 
-using Com.AuctionDashboard.Filters;
 using Com.AuctionDashboard.Strategies;
 
-using Com.CalriNo.Shared;
 using Com.CalriNo.TickUpDownVolume;
 
 using NinjaTrader.Data;
 
 using MC=Com.CalriNo.MarketData;
-using ST=Com.CalriNo.Shared.Text;
-using M=Com.CalriNo.Shared.Math;
 
-using BackFillHistoryFilter = Com.AuctionDashboard.Filters.BackFillHistoryFilter;
 
 namespace Com.AuctionDashboard {
     internal class AdMarketData : AbstractAdComponent {

@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Com.CalriNo.OsMati;
 using Com.CalriNo.TickUpDownVolume;
 using Com.CalriNo.MarketData;
-using Com.CalriNo.Osc;
 
 namespace Com.AuctionDashboard
 {

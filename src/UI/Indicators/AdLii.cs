@@ -1,7 +1,7 @@
 #region Using declarations
 using Com.AuctionDashboard.UI.Forms;
 using Com.AuctionDashboard.Resources;
-using Com.AuctionDashboard.UI.Forms.AdActions;
+using static Com.AuctionDashboard.UI.Forms.AdActions;
 using Com.CalriNo.MarketData;
 using System;
 using System.Collections.Generic;

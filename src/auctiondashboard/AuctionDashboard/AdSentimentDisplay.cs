@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using NinjaTrader.Cbi;
 using NinjaTrader.Gui.Chart;
 using Com.CalriNo.MarketData;
-using Com.CalriNo.MarketData.Cbi;
 using Com.AuctionDashboard.UI;
 
 namespace Com.AuctionDashboard.UI

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 using Com.AuctionDashboard.Resources;
-using Com.AuctionDashboard.UI.Forms.AdActions;
+using static Com.AuctionDashboard.UI.Forms.AdActions;
 
 namespace Com.AuctionDashboard.Strategies
 {

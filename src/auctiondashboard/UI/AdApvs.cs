@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using Com.AuctionDashboard.UI.Forms;
-using Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
+using static Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
 using Com.CalriNo.MarketData;
 
 namespace Com.AuctionDashboard.UI

@@ -6,7 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 using Com.AuctionDashboard.Strategies;
 using Com.AuctionDashboard.UI.Forms;
-using Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
+using static Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
 
 namespace Com.AuctionDashboard.UI
 {

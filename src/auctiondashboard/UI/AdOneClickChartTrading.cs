@@ -6,7 +6,6 @@ using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 using NinjaTrader.Cbi;
 using NinjaTrader.NinjaScript;
-using Com.AuctionDashboard.Common;
 using Com.AuctionDashboard.Resources;
 using Com.AuctionDashboard.UI;
 using Com.AuctionDashboard.UI.Forms;
@@ -26,8 +25,8 @@ namespace Com.AuctionDashboard.UI
             {
                 int errorCode;
                 string isDisclaimerReadString = AdPlatformHub.ReadPersistedDictionaryValue(
-                    persistedFleName: PersistedFleName,
-                    persistedKey: DisclaimerPersistedKey,
+                    fileName: PersistedFleName,
+                    key: DisclaimerPersistedKey,
                     errorCode: out errorCode);
 
                 bool isRead;
@@ -44,9 +43,9 @@ namespace Com.AuctionDashboard.UI
             {
                 int errorCode;
                 AdPlatformHub.PersistDictionaryValue(
-                    persistedFleName: PersistedFleName,
-                    persistedKey: DisclaimerPersistedKey,
-                    persistedValue: value.ToString(),
+                    fileName: PersistedFleName,
+                    key: DisclaimerPersistedKey,
+                    value: value.ToString(),
                     errorCode: out errorCode);
             }
         }

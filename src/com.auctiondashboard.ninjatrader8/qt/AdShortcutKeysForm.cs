@@ -1,6 +1,6 @@
 #region Using declarations
-using static AdShortcutKeys.MouseGestures;
-using MouseGestures = AdShortcutKeys.MouseGestures;
+using static Com.AuctionDashboard.UI.Forms.AdShortcutKeys.MouseGestures;
+using MouseGestures = Com.AuctionDashboard.UI.Forms.AdShortcutKeys.MouseGestures;
 using Com.AuctionDashboard.Resources;
 using System;
 using System.Collections.Generic;

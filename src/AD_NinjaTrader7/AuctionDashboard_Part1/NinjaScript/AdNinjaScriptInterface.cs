@@ -10,7 +10,6 @@ using Com.AuctionDashboard.Resources;
 using Com.CalriNo.TickUpDownVolume;
 using Com.CalriNo.Util;
 using Com.CalriNo.MarketData;
-using Com.CalriNo.OrderFlowAnalysis;
 using NinjaTrader.Cbi;
 using NinjaTrader.Gui.Tools;
 using NinjaTrader.Gui.Chart;

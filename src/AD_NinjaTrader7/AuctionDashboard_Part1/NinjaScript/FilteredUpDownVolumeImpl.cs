@@ -13,7 +13,7 @@ namespace Com.AuctionDashboard.NinjaScript
     {
         protected D Data { get; private set; }
         protected NinjaTrader.Indicator.AuctionDashboard Ad { get; private set; }
-        protected AdSettings AdProps { get { return Ad.AdProps; } }
+        protected Com.AuctionDashboard.AdSettings AdProps { get { return Ad.AdProps; } }
         protected Object MarketDataTreeLock { get { return Ad.AdMarketData.MarketDataTreeLock; } }
 
         internal FilteredUpDownVolumeImpl(NinjaTrader.Indicator.AuctionDashboard ad, D data) { Ad = ad; Data = data; }

@@ -6,7 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using NinjaTrader.Indicator;
 using Com.CalriNo.Util;
-using Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
+using static Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
 
 
 namespace Com.AuctionDashboard

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Com.AuctionDashboard.Resources;
 using Com.AuctionDashboard.UI.AdPropertyView;
-using Com.AuctionDashboard.UI.AdPlotElements;
+using static Com.AuctionDashboard.UI.AdPlotElements;
 using Com.CalriNo.Util;
 
 namespace Com.AuctionDashboard.UI.Forms

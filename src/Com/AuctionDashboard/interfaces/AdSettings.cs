@@ -9,7 +9,6 @@ using Com.CalriNo.Util;
 
 using NinjaTrader.Gui.Chart;
 
-using Com.AuctionDashboard.Common;
 using Com.AuctionDashboard.UI;
 
 namespace Com.AuctionDashboard

@@ -1,4 +1,3 @@
-using Com.AuctionDashboard.Common;
 using Com.AuctionDashboard.Resources;
 using System;
 using System.Windows.Forms;

@@ -5,8 +5,6 @@ using NinjaTrader.Gui.Chart;
 using NinjaTrader.Data;
 
 using Com.CalriNo.MarketData;
-using Com.CalriNo.DataExtension;
-using Com.CalriNo.Cbi;
 using Com.AuctionDashboard;
 using Com.AuctionDashboard.Strategies;
 using Com.CalriNo.TickUpDownVolume;

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using NinjaTrader.Gui.Chart;
 using NinjaTrader.Indicator;
 using Com.CalriNo.MarketData;
-using Com.CalriNo.MarketData.MarketDataManager;
+using static Com.CalriNo.MarketData.MarketDataManager;
 using Com.CalriNo.TickUpDownVolume;
 
 namespace Com.AuctionDashboard.Strategies

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Com.AuctionDashboard.Resources;
-using Com.AuctionDashboard.Settings;
 using NinjaTrader.Indicator;
 using NinjaTrader.Gui;
 
@@ -10,11 +9,11 @@ namespace Com.AuctionDashboard.UI.Forms
     partial class AdBackFillDialog : Form
     {
         // fields //
-        private AuctionDashboard ad;
+        private NinjaTrader.Indicator.AuctionDashboard ad;
 
 
         // constructors //
-        internal AdBackFillDialog(AuctionDashboard ad)
+        internal AdBackFillDialog(NinjaTrader.Indicator.AuctionDashboard ad)
         {
             this.ad = ad;
 

@@ -1,7 +1,5 @@
 using System.Windows.Forms;
-using Com.AuctionDashboard.Common;
 using Com.AuctionDashboard.Resources;
-using Com.AuctionDashboard.Settings;
 using NinjaTrader.Indicator;
 using NinjaTrader.Gui;
 
@@ -11,11 +9,11 @@ namespace Com.AuctionDashboard.UI.Forms
     partial class AdBarApvsDisplayForm : Form
     {
         // fields //
-        private AuctionDashboard Ad;
+        private NinjaTrader.Indicator.AuctionDashboard Ad;
 
 
         // internal constructors //
-        internal AdBarApvsDisplayForm(AuctionDashboard ad)
+        internal AdBarApvsDisplayForm(NinjaTrader.Indicator.AuctionDashboard ad)
         {
             Ad = ad;
 

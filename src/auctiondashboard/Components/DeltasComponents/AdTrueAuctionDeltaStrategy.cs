@@ -305,8 +305,8 @@ namespace Com.AuctionDashboard.Strategies
                 private void updateProjection(SessionAverages sessionAverages)
                     {
                     double projectedDelta = Math.Abs(Delta) / sessionAverages.AvgTaDeltaPerPriceRange * 0.5;
-                    HighPrice = MarketData.PriceUtil.Round(sessionAverages.parent.AdBars, MidPrice + projectedDelta);
-                    LowPrice = MarketData.PriceUtil.Round(sessionAverages.parent.AdBars, MidPrice - projectedDelta);
+                    HighPrice = Com.CalriNo.MarketData.PriceUtil.Round(sessionAverages.parent.AdBars, MidPrice + projectedDelta);
+                    LowPrice = Com.CalriNo.MarketData.PriceUtil.Round(sessionAverages.parent.AdBars, MidPrice - projectedDelta);
                     }
 
                 internal bool IsCoveredBy(BarData bar, SessionAverages sessionAverages)

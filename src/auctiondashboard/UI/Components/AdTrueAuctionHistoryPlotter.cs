@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Com.AuctionDashboard.Resources;
 using Com.AuctionDashboard.UI.Forms;
-using Com.AuctionDashboard.UI.Forms.AdActions;
+using static Com.AuctionDashboard.UI.Forms.AdActions;
 using Com.CalriNo.UI.Forms;
 
 namespace Com.AuctionDashboard.UI

@@ -2,7 +2,6 @@ namespace Com.AuctionDashboard.UI.Forms {
     using System;
     using System.Windows.Forms;
 
-    using ADC = Com.AuctionDashboard.Common;
     using AdR = Com.AuctionDashboard.Resources.AdResources;
     using AdS = Com.AuctionDashboard.AdSettings;
     using NT = NinjaTrader.Indicator;

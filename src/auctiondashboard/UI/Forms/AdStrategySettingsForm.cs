@@ -5,7 +5,6 @@ using System.Drawing;
 
 using NinjaTrader.Data;
 using Com.CalriNo.MarketData;
-using Com.CalriNo.DataTypes;
 using Com.AuctionDashboard.Resources;
 
 namespace Com.AuctionDashboard.UI.Forms

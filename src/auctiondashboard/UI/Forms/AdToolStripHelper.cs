@@ -3,19 +3,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using NinjaTrader.Cbi;
-using Com.AuctionDashboard.Events;
 using Com.AuctionDashboard.Resources;
-using Com.AuctionDashboard.Data.Events;
-using Com.AuctionDashboard.UI.Forms.Gdi;
-using Com.AuctionDashboard.Data.AdExceptions;
-using Com.AuctionDashboard.Collections.Gdi;
-using Com.AuctionDashboard.ShortcutKeys;
-using Com.AuctionDashboard.By;
-using Com.AuctionDashboard.Contracts;
-using Com.AuctionDashboard.Gdi;
-using Com.AuctionDashboard.Data.Events.Objects;
-using Com.AuctionDashboard.Data.Caches;
-using Com.AuctionDashboard.Messaging;
 #endregion
 
 namespace Com.AuctionDashboard.UI.Forms

@@ -3,8 +3,6 @@ namespace Com.AuctionDashboard.UI.Forms
 	#region Using Directives
 	using System.Drawing;
 	using System.Windows.Forms;
-	using Com.AuctionDashboard.App;
-	using Com.AuctionDashboard.Chart;
     using Com.AuctionDashboard.Resources;
     using NinjaTrader.Indicator;
 	#endregion

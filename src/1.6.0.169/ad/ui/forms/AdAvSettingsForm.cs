@@ -1,12 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Com.AuctionDashboard.Common;
-using Com.AuctionDashboard.UI.Controls;
-using Com.AuctionDashboard.Collections;
-using Com.AuctionDashboard.Data;
 using Com.AuctionDashboard.Resources;
-using Com.AuctionDashboard.Data.Outputs;
 using NinjaTrader.Indicator;
 using NinjaTrader.Data;
 

@@ -9,8 +9,8 @@ namespace Com.AuctionDashboard.UI
     using Com.CalriNo.MarketData;
     using Com.CalriNo.TickUpDownVolume;
     using Com.AuctionDashboard.UI.Forms;
-    using Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
-    using Com.AuctionDashboard.UI.Forms.AdActions;
+    using static Com.AuctionDashboard.UI.Forms.AdShortcutKeys;
+    using static Com.AuctionDashboard.UI.Forms.AdActions;
     using Com.AuctionDashboard.Resources;
     using System.Linq;
     #endregion

@@ -4,11 +4,10 @@ namespace Com.AuctionDashboard.UI.Forms {
     using System.Windows.Forms;
     using System.Media;
 
-    using Com.AuctionDashboard.Common;
     using Com.AuctionDashboard.Resources;
 
     /// <summary>   A manager for ad actions. </summary>
-    internal class AdActions : AbstractAdUiComponent {
+    internal partial class AdActions : AbstractAdUiComponent {
         // ReSharper disable InconsistentNaming
 
         // -------------  <oneclickchart_trading> --------------------

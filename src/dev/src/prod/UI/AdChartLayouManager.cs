@@ -2,7 +2,7 @@ namespace Com.AuctionDashboard.UI
 {
     using Com.AuctionDashboard.Resources;
     using Com.AuctionDashboard.UI.Forms;
-    using Com.AuctionDashboard.UI.Forms.AdActions;
+    using static Com.AuctionDashboard.UI.Forms.AdActions;
     using Com.CalriNo.Util;
     using NinjaTrader.Indicator;
     using System;

@@ -1,5 +1,5 @@
 using Com.CalriNo;
-using Com.CalriNo.Util.TypedStateTimers;
+using static Com.CalriNo.Util.TypedStateTimers;
 using System;
 using System.Drawing;
 using System.Linq;

@@ -1,6 +1,6 @@
 using Com.AuctionDashboard.Resources;
 using Com.AuctionDashboard.UI.Forms;
-using Com.AuctionDashboard.UI.Forms.AdActions;
+using static Com.AuctionDashboard.UI.Forms.AdActions;
 using Com.CalriNo.MarketData;
 using Com.CalriNo.TickUpDownVolume;
 using Com.CalriNo.Util;
