@@ -14,7 +14,7 @@ namespace Com.AuctionDashboard.NinjaScript
         : FilteredUpDownVolumeImpl<D>
         where D : OfFilteredUpDownVolume
     {
-        internal OfFilteredUpDownVolumeImpl(AdIndicator ad, D data) : base(ad, data)
+        internal OfFilteredUpDownVolumeImpl(NinjaTrader.Indicator.AuctionDashboard ad, D data) : base(ad, data)
         { }
 
         public long RawVolume { get { lock (MarketDataTreeLock) return Data.GetOfVolume(TickType.Total, AbsorbedVolumePolicy.None); } }
@@ -38,7 +38,7 @@ namespace Com.AuctionDashboard.NinjaScript
         where TBar : BarDataBase<TBar, TPrice>
         where TPrice : PriceDataChild<TBar, TPrice>
     {
-        internal PriceDataChildImpl(AdIndicator ad, TPrice priceData) : base(ad, priceData)
+        internal PriceDataChildImpl(NinjaTrader.Indicator.AuctionDashboard ad, TPrice priceData) : base(ad, priceData)
         { }
 
         public double   Price                               { get { lock (MarketDataTreeLock) return Data.Price; } }
@@ -66,7 +66,7 @@ namespace Com.AuctionDashboard.NinjaScript
 
         #endregion
 
-        internal PriceDataImpl(AdIndicator ad, PriceData priceData) : base(ad, priceData)
+        internal PriceDataImpl(NinjaTrader.Indicator.AuctionDashboard ad, PriceData priceData) : base(ad, priceData)
         { }
     }
 
@@ -79,7 +79,7 @@ namespace Com.AuctionDashboard.NinjaScript
         where TBar : BarDataBase<TBar, TPrice>
         where TPrice : PriceDataChild<TBar, TPrice>
     {
-        internal BarDataBaseImpl(AdIndicator ad, TBar barData) : base(ad, barData)
+        internal BarDataBaseImpl(NinjaTrader.Indicator.AuctionDashboard ad, TBar barData) : base(ad, barData)
         { }
 
         public long TotalDeltaVolume(bool filtered) { lock (MarketDataTreeLock) return Data.TotalDeltaVolume(filtered); }
@@ -103,7 +103,7 @@ namespace Com.AuctionDashboard.NinjaScript
         , IAdOhlcPrices
         , IAdBar
     {
-        internal BarDataImpl(AdIndicator ad, BarData barData)
+        internal BarDataImpl(NinjaTrader.Indicator.AuctionDashboard ad, BarData barData)
             : base(ad, barData)
         { }
 
@@ -207,7 +207,7 @@ namespace Com.AuctionDashboard.NinjaScript
         , IAdOhlcPrices
         , IAdSessionProfile
     {
-        internal AdSessionProfile(AdIndicator ad, BarData sessionBarData) : base(ad, sessionBarData)
+        internal AdSessionProfile(NinjaTrader.Indicator.AuctionDashboard ad, BarData sessionBarData) : base(ad, sessionBarData)
         { }
 
         public IAdSessionProfile Overlay(IAdSessionProfile adSessionProfile)
@@ -229,11 +229,11 @@ namespace Com.AuctionDashboard.NinjaScript
     internal class AdCumDelta : IAdCumDelta
     {
         protected SessionData.CumDelta  CumDelta { get; private set; }
-        protected AdIndicator           Ad { get; private set; }
+        protected NinjaTrader.Indicator.AuctionDashboard           Ad { get; private set; }
         protected object                MarketDataTreeLock { get { return Ad.AdMarketData.MarketDataTreeLock; } }
         protected Com.AuctionDashboard.AdSettings AdProps { get { return Ad.AdProps; } }
 
-        internal AdCumDelta(AdIndicator ad, SessionData.CumDelta cumDelta)
+        internal AdCumDelta(NinjaTrader.Indicator.AuctionDashboard ad, SessionData.CumDelta cumDelta)
         {
             Ad = ad;
             CumDelta = cumDelta;
@@ -266,7 +266,7 @@ namespace Com.AuctionDashboard.NinjaScript
         protected object            MarketDataTreeLock  { get { return Ad.AdMarketData.MarketDataTreeLock; } }
         protected SessionData       SessionData         { get { return Ad.AdMarketData.SessionData; } }
 
-        internal AdBars(AdIndicator ad) : base(ad)
+        internal AdBars(NinjaTrader.Indicator.AuctionDashboard ad) : base(ad)
         { }
 
         // Gets an IAdBar for the current session at the specified barIndex.
@@ -294,7 +294,7 @@ namespace Com.AuctionDashboard.NinjaScript
         protected object        MarketDataTreeLock  { get { return Ad.AdMarketData.MarketDataTreeLock; } }
         protected SessionData   SessionData         { get { return Ad.AdMarketData.SessionData; } }
 
-        internal AdSessionProfiles(AdIndicator ad) : base(ad)
+        internal AdSessionProfiles(NinjaTrader.Indicator.AuctionDashboard ad) : base(ad)
         { }
 
         public long DailyVolume { get { lock (MarketDataTreeLock) return SessionData.DailyVolume; } }

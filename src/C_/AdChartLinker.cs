@@ -52,7 +52,7 @@ namespace Com.AuctionDashboard
                 // Continue only if chart is supposed to link,
                 // and if the list of AD links is found.
                 if (linkedGroups.ContainsKey(AdProps.Chart.LinkedChartId)
-                    && AdProps.Chart.LinkedChartId != LinkedChartId.None)
+                    && AdProps.Chart.LinkedChartId != LinkedChartId.Unlinked)
                 {
                     // Continue only if the raised event AdState represents a property that is not ignored by the chart linker.
                     AdPropertyViewAttribute attr
@@ -122,7 +122,7 @@ namespace Com.AuctionDashboard
                 if (linkedGroups.ContainsKey(AdProps.Chart.LinkedChartId))
                 {
                     // This linked chart group already exists. Add this AdChartProps to the link.
-                    if (AdProps.Chart.LinkedChartId != LinkedChartId.None)
+                    if (AdProps.Chart.LinkedChartId != LinkedChartId.Unlinked)
                         masterProps = linkedGroups[AdProps.Chart.LinkedChartId][0].AdProps;
                 }
                 else
@@ -134,7 +134,7 @@ namespace Com.AuctionDashboard
 
                 
                 // Now set the property changed to this method, so we can port charts to others.
-                if (AdProps.Chart.LinkedChartId != LinkedChartId.None)
+                if (AdProps.Chart.LinkedChartId != LinkedChartId.Unlinked)
                     AdProps.PostPropertyChanged += handlePostPropertyChanged;
 
                 // If a master AdProps was found, then port its properties over to this chart.

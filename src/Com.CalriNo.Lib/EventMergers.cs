@@ -168,7 +168,11 @@ namespace Com.CalriNo.Util {
 		/// <param name="maxDelayMsecs">The maximum delay time, in milliseconds, before the event will fire.</param>
 		/// <param name="eventAction">The event Action that will be called if the EventMerger triggers an event firing.</param>
 		internal IEventMerger Create(int maxMergeCount, int maxDelayMsecs, Action eventAction) {
-			return new EventMerger(this, maxMergeCount, maxDelayMsecs, eventAction);
+			EventMerger eventMerger = new EventMerger(this, maxMergeCount, maxDelayMsecs, eventAction);
+			lock (ThreadLock) {
+				eventMergers.Add(eventMerger);
+			}
+			return eventMerger;
 		}
 
 

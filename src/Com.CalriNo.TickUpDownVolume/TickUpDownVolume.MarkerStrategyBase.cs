@@ -6,9 +6,6 @@ using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 using Chart = NinjaTrader.Gui.Chart.Chart;
 
-using Com.CalriNo.Cbi;
-using Com.CalriNo.DataExtension;
-using Com.CalriNo.GuiExtension;
 using Com.CalriNo.MarketData;
 
 

@@ -1638,6 +1638,14 @@ namespace Com.AuctionDashboard.UI
                 int LingeringFiredClonesLimit { get; set; }
                 bool LimitFiredAlertsToAnyPrice { get; set; }
             }
+
+            public interface IAtPriceCondition
+            {
+            }
+
+            public interface IAtVolumeCondition
+            {
+            }
         }
 	}
 }

@@ -595,7 +595,7 @@ namespace Com.AuctionDashboard.UI
 
         private void handlePlotElementsEvent(object sender, AdPlotElementsEventArgs e)
         {
-            if (e.State == NinjaTrader.Indicator.AuctionDashboard.State.Configure)
+            if (e.State == AdPlotElementsEventArgsState.FontsAndSizesChanged)
             {
                 this.setPreferredSize();
             }
@@ -2063,7 +2063,7 @@ namespace Com.AuctionDashboard.UI
 
             private void handlePlotElementsEvent(object sender, AdPlotElementsEventArgs e)
             {
-                if (e.State == NinjaTrader.Indicator.AuctionDashboard.State.Configure)
+                if (e.State == AdPlotElementsEventArgsState.FontsAndSizesChanged)
                 {
                     setAddedMargin();
                 }

@@ -55,7 +55,7 @@ namespace Com.AuctionDashboard.UI
 
         private void handlePlotElementsEvent(object sender, AdPlotElementsEventArgs e)
         {
-            if (e.State == AdPlotElementsState.PreAll)
+            if (e.State == AdPlotElementsEventArgsState.PreAll)
             {
                 Bounds = new SD.Rectangle();
                 Min = Double.MaxValue;

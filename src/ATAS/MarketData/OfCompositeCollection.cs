@@ -724,7 +724,7 @@ namespace Com.CalriNo.MarketData
                     EndTime = default(DateTime);
                 }
 
-                this.prices = mergedComposites.MakeCopy((double price, List<IOfCompositePair> list) => { return new OfCompositePair.ImmutableOfCompositePair(list, this, price); });
+                this.prices = mergedComposites.MakeCopy<IOfCompositePair>((double price, List<IOfCompositePair> list) => { return new OfCompositePair.ImmutableOfCompositePair(list, this, price); });
                 this.maxOfCompositeData = new MaxOfCompositeData.ImmutableMaxOfCompositeData(composites);
             }
 

@@ -1356,3 +1356,46 @@ namespace NinjaTrader.Indicator
         #endregion Fields
     }
 }
+
+#region NinjaScript generated code. Neither change nor remove.
+// NinjaTrader 7 appends these to "partial class Strategy"; against the stand-in they go to the project's own Strategy subclass,
+// which Add()s the indicator to its bars itself.
+namespace Com.AuctionDashboard.NinjaScript
+{
+    public abstract partial class AdStrategy
+    {
+        private NinjaTrader.Indicator.AuctionDashboard[] cacheAuctionDashboard = null;
+
+        /// <summary>
+        /// The Auction Dashboard™ indicator. See www.chart-addon.example for more.
+        /// </summary>
+        /// <returns></returns>
+        public NinjaTrader.Indicator.AuctionDashboard AuctionDashboard()
+        {
+            return AuctionDashboard(Input);
+        }
+
+        /// <summary>
+        /// The Auction Dashboard™ indicator. See www.chart-addon.example for more.
+        /// </summary>
+        /// <returns></returns>
+        public NinjaTrader.Indicator.AuctionDashboard AuctionDashboard(NinjaTrader.Data.IDataSeries input)
+        {
+            if (cacheAuctionDashboard != null)
+                for (int idx = 0; idx < cacheAuctionDashboard.Length; idx++)
+                    if (cacheAuctionDashboard[idx].Input == input)
+                        return cacheAuctionDashboard[idx];
+
+            NinjaTrader.Indicator.AuctionDashboard indicator = new NinjaTrader.Indicator.AuctionDashboard();
+            indicator.CalculateOnBarClose = CalculateOnBarClose;
+
+            NinjaTrader.Indicator.AuctionDashboard[] tmp = new NinjaTrader.Indicator.AuctionDashboard[cacheAuctionDashboard == null ? 1 : cacheAuctionDashboard.Length + 1];
+            if (cacheAuctionDashboard != null)
+                cacheAuctionDashboard.CopyTo(tmp, 0);
+            tmp[tmp.Length - 1] = indicator;
+            cacheAuctionDashboard = tmp;
+            return indicator;
+        }
+    }
+}
+#endregion

@@ -108,6 +108,7 @@ namespace Com.AuctionDashboard {
 	}
 
 	internal enum AdPlotElementsEventArgsState {
+		PreAll,
 		Cleared,
 		PlotElementAdded,
 		PlotElementsAdded,

@@ -152,7 +152,7 @@ namespace Com.AuctionDashboard.Resources
 
 		internal static string GetLinkedChartIdString(LinkedChartId linkedChartId)
 		{
-			if (linkedChartId == LinkedChartId.None)	return AdResources.ChartLink_Unlinked_Text;
+			if (linkedChartId == LinkedChartId.Unlinked)	return AdResources.ChartLink_Unlinked_Text;
 			if (linkedChartId == LinkedChartId.One)		return AdResources.Ordinal_One;
 			if (linkedChartId == LinkedChartId.Two)		return AdResources.Ordinal_Two;
 			if (linkedChartId == LinkedChartId.Three)	return AdResources.Ordinal_Three;

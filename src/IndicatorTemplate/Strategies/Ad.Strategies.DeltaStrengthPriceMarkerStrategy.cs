@@ -27,7 +27,11 @@ namespace Com.AuctionDashboard.Strategies
 		{
 			AtPriceDeltas		= 0,
 			AuctionDeltas		= 1,
-			TrueAuctionDeltas	= 2
+			TrueAuctionDeltas	= 2,
+
+			AskBidDelta			= AtPriceDeltas,
+			AuctionDelta		= AuctionDeltas,
+			TrueAuctionDelta	= TrueAuctionDeltas
 		}
 
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 
+using Com.AuctionDashboard.MarketData;
 using Com.AuctionDashboard.Strategies;
 
 using Com.CalriNo.TickUpDownVolume;

@@ -42,7 +42,7 @@ namespace Com.AuctionDashboard
         private static readonly string BarDataCumOfCompositeTagKey = "AdCumOfComposites.BarDataCumOfCompositeTagKey";
         private void handleNewBar(object sender, AdMarketDataEventArgs e)
         {
-            if ( e.State == AdState.Historical )
+            if ( e.State == AdMarketDataEventArgsState.NewBar )
             {
                 if ( e.CurrentBar < 0 )
                     return;
@@ -103,10 +103,10 @@ namespace Com.AuctionDashboard
         
         private BarData createCompositeBarData(BarData priorBarData, BarData barData)
         {
-            if (priorBarData  != null && priorBarData.DataType< BarDataType.cumulative )
+            if (priorBarData  != null && priorBarData.DataType< DataType.Append )
             {
                 // non-cumulative bar data gets composite-aggregated to include the prior bar data
-                if (barData.DataType >= BarDataType.cumulative)
+                if (barData.DataType >= DataType.Append)
                     return BarData.CreateCompositeBarData(new BarData[] { priorBarData }, AdBars, AdProps.Filter.FilterSize, AdProps.Filter.UseAggregation, AbsorbedVolumePolicy.None);
                 else
                     return BarData.CreateCompositeBarData(new BarData[] { priorBarData, barData }, AdBars, AdProps.Filter.FilterSize, AdProps.Filter.UseAggregation, AbsorbedVolumePolicy.None);
@@ -114,7 +114,7 @@ namespace Com.AuctionDashboard
             else
             {
                 // without usable prior bar data, bar data is produced from the current bar alone
-                if (barData.DataType >= BarDataType.cumulative)
+                if (barData.DataType >= DataType.Append)
                     return BarData.CreateCompositeBarData(new BarData[] { }, AdBars, AdProps.Filter.FilterSize, AdProps.Filter.UseAggregation, AbsorbedVolumePolicy.None);
                 else
                     return BarData.CreateCompositeBarData(new BarData[] { barData }, AdBars, AdProps.Filter.FilterSize, AdProps.Filter.UseAggregation, AbsorbedVolumePolicy.None);

@@ -14,7 +14,7 @@ namespace Com.AuctionDashboard.Strategies
             if (tickType == TickType.Total) return;
 
             if (iMarkableTarget.Parent == null) return;
-            if (iMarkableTarget.Parent.DataType >= VolumeDataType.BarData) return;
+            if (iMarkableTarget.Parent.DataType >= DataType.Append) return;
             if (iMarkableTarget.Parent.Parent == null) return;
 
             if (iMarkableTarget.GetOfVolume(TickType.Total, AbsorbedVolumePolicy.SubtractAbsorbedContractsAtPrice)

@@ -171,6 +171,7 @@ namespace Com.AuctionDashboard.UI
         internal SolidBrush PocAlphaXxxLightBrush { get; private set; }       
         internal Pen PocPen { get; private set; }
         internal Pen PocAlphaPen { get; private set; }
+        internal SolidBrush MvpBrush { get; private set; }
         internal SolidBrush VwapBrush { get; private set; }
         internal Pen VwapPen { get; private set; }
 
@@ -435,9 +436,16 @@ namespace Com.AuctionDashboard.UI
         {
             Bright          = 255,
             MediumBright    = 210,              
+            Brightish       = 176,
             Medium          = 142,
+            MediumDim2      = 120,
             Dim             = 98,
-            XDim            = 50
+            XDim            = 50,
+
+            Opaque          = Bright,
+            Bright210       = MediumBright,
+            Dim98           = Dim,
+            XDim50          = XDim
         };
 
         internal enum Alpha
@@ -447,11 +455,15 @@ namespace Com.AuctionDashboard.UI
             Medium          = 175,              // This is the standard existing value everywhere for buy/sell-related faded candle and profile coloring.
             MediumLow       = 142,
             Low             = 109,
-            XLow            = 45                // This is the standard existing value everywhere for candle-outline faded coloring.
+            XLow            = 45,               // This is the standard existing value everywhere for candle-outline faded coloring.
+
+            Medium175       = Medium
         };
 
         internal enum HintAlpha
         {
+            High            = 96,
+            Med             = 80,
             Low             = 64,
             XLow            = 48,
             XxLow           = 32,
@@ -1079,6 +1091,7 @@ namespace Com.AuctionDashboard.UI
             PocAlphaXxxLightBrush         = new SolidBrush (colorPalette.GetPocLightAlpha(4));
             PocPen                        = new Pen         (colorPalette.Poc, 1);
             PocAlphaPen                   = new Pen         (colorPalette.GetPocAlpha(), 1);
+            MvpBrush                      = new SolidBrush (colorPalette.Poc);
             VwapBrush                     = new SolidBrush (colorPalette.Vwap);
             VwapPen                       = new Pen         (colorPalette.Vwap, 1);
             ProfileBrush                  = new SolidBrush (colorPalette.Profile);
@@ -1812,6 +1825,7 @@ namespace Com.AuctionDashboard.UI
             PocAlphaXxxLightBrush.Dispose();
             PocPen.Dispose();
             PocAlphaPen.Dispose();
+            MvpBrush.Dispose();
             VwapBrush.Dispose();
             VwapPen.Dispose();
             ProfileBrush.Dispose();

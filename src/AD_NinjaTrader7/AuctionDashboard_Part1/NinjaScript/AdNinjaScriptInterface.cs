@@ -49,13 +49,13 @@ namespace Com.AuctionDashboard.NinjaScript
         {
             AdSettings = new AdSettings(Ad);
             
-            AdBars = new AdBars(Ad); AddChild(AdBars); 
-            AdSessionProfiles = new AdSessionProfiles(Ad); AddChild(AdSessionProfiles); 
-            AdInsideAuction = new AdInsideAuction(Ad, this); AddChild(AdInsideAuction); 
-            AdLevelII = new AdLevelII(Ad, this); AddChild(AdLevelII); 
-            AdCumDeltas = new AdCumDeltas(Ad); AddChild(AdCumDeltas); 
-            AdAverageVolumes = new AdAverageVolumes(Ad); AddChild(AdAverageVolumes);
-            AdAlerts = new AdAlerts(Ad, this); AddChild(AdAlerts);
+            AdBars = new AdBars(Ad); AddChild((AbstractAdComponent)AdBars); 
+            AdSessionProfiles = new AdSessionProfiles(Ad); AddChild((AbstractAdComponent)AdSessionProfiles); 
+            AdInsideAuction = new AdInsideAuction(Ad, this); AddChild((AbstractAdComponent)AdInsideAuction); 
+            AdLevelII = new AdLevelII(Ad, this); AddChild((AbstractAdComponent)AdLevelII); 
+            AdCumDeltas = new AdCumDeltas(Ad); AddChild((AbstractAdComponent)AdCumDeltas); 
+            AdAverageVolumes = new AdAverageVolumes(Ad); AddChild((AbstractAdComponent)AdAverageVolumes);
+            AdAlerts = new AdAlerts(Ad, this); AddChild((AbstractAdComponent)AdAlerts);
         }
 
         protected override void OnIsInitialized()

@@ -13,7 +13,7 @@ using System.Windows.Forms;
 
 namespace Com.AuctionDashboard.NinjaScript
 {
-    public abstract class AdStrategy : NinjaTrader.Strategy.Strategy
+    public abstract partial class AdStrategy : NinjaTrader.Strategy.Strategy
     {
         protected abstract void AdOnBarUpdate();
         

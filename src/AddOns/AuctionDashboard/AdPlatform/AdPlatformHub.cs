@@ -147,6 +147,14 @@ namespace Com.AuctionDashboard {
 		}
 
 		/// <summary>
+		/// The non-zero error codes of the app data xml file methods.
+		/// </summary>
+		internal enum AppDataFileError {
+			DeserializeFileError = 2,
+			SerializeFileError = 2
+		}
+
+		/// <summary>
 		/// This method returns 0 to indicate that fileName was written successfully.
 		/// It returns 2 to indicate that some error occured trying to write fileName.
 		/// </summary>

@@ -5111,7 +5111,113 @@ namespace Com.AuctionDashboard
 
             MaxTradeSize = 0x40, // DO NOT EVER WANT TO VIEW THIS HORRIBLE SETTING !!
             AverageTradeSize = 0x80,
-            WeightedAverageTradeSize = 0x0100
+            WeightedAverageTradeSize = 0x0100,
+
+            NoVolumeDisplay = Off
+        }
+
+        internal enum DisplayMode
+        {
+            ShowCvd = 2
+        }
+
+        internal enum LevelIIDisplayModes
+        {
+            Normal = 0,
+            HighsOnly = 1,
+            AskBidDepth = 2
+        }
+
+        internal enum LiiInsideTouchesMode
+        {
+            None = -1,
+            MaxSinceLiftLower = 0,
+            AskBidInitialDepth = 1,
+            AskBidFirstAcceptedDepth = 2,
+            LeftBehindAskBidDepth = 3
+        }
+
+        internal enum ShowDeltasMode
+        {
+            ShowSelectedDeltas = 0,
+            ShowAcceptedDeltas = 1,
+            ShowStrictDeltas = 2,
+            ShowAllTimeDeltas = 3,
+            ShowCumVolumeAbsorption = 4,
+            ShowAllTimeDeltasSinceReset = 5
+        }
+
+        // The following are compared directly with the int settings, hence constants.
+
+        /// <summary>
+        /// BarsSettings.ApvsDisplayed flags ...
+        /// </summary>
+        internal static class ApvsDisplayed
+        {
+            internal const int None = 0x00;
+            internal const int BarAverageVolume = 0x01;
+            internal const int BarAverageTad = 0x02;
+            internal const int BarWeightedAverageTickSize = 0x04;
+            internal const int BarMaxTickSize = 0x08;
+        }
+
+        /// <summary>
+        /// ChartSettings.ApvsDisplayed flags ...
+        /// </summary>
+        internal static class ApvsGroup
+        {
+            internal const int Apvs = 0x01;
+            internal const int Aads = 0x02;
+            internal const int Abvs = 0x04;
+            internal const int Wats = 0x08;
+            internal const int Mts = 0x10;
+        }
+
+        internal static class BarDeltasDisplay
+        {
+            internal const int Absolute = 0;
+            internal const int Ratio = 2;
+        }
+
+        internal static class BarsAutoScaleMode
+        {
+            internal const int NeverAutoScale = 0;
+            internal const int AlwaysAutoScale = 1;
+            internal const int AutoScaleBelowText = 2;
+            internal const int AutoScaleWhenNarrow = 3;
+        }
+
+        internal static class BarsHeatMode
+        {
+            internal const int ShowUnsatisfiedAuction = (int)BarsHeat.ModeType.DELTAVOL;
+            internal const int ShowBarFrequency = (int)BarsHeat.ModeType.ABSORPTION;
+        }
+
+        internal static class PriceScaleDisplayMode
+        {
+            internal const int Normal = 1;
+            internal const int Off = 2;
+        }
+
+        internal static class WndDisplayMode
+        {
+            internal const int Full = 0;
+            internal const int BarChart = 2;
+        }
+
+        /// <summary>
+        /// AdProfileComponent.ProfileStyle values ...
+        /// </summary>
+        internal static class ProfileStyle
+        {
+            internal const int Bars = 0;
+            internal const int SegmentsColoredBars = 2;
+            internal const int InSessionBar = 3;
+        }
+
+        internal static class SessionProfilesDisplayStyle
+        {
+            internal const int Profiles = (int)ProfilesDisplayStyle.TIR;
         }
 
         #endregion // Enumerations

@@ -5,6 +5,9 @@ namespace Com.CalriNo.MarketData
         Neutral = 0,
         Up = 1,
         Down = 2,
-        Total = 3
+        Total = 3,
+        None = Neutral,
+        Buy = Up,
+        Sell = Down
     }
 }

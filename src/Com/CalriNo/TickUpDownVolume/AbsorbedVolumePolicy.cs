@@ -4,6 +4,10 @@ namespace Com.CalriNo.TickUpDownVolume
     {
         None = 0,
 
+        IgnoreAbsorbedContracts = None,
+
+        NoChange = None,
+
         SubtractAbsorbedContractsAtPrice = 1,
 
         AddAbsorbedContractsAtPrice = 2,

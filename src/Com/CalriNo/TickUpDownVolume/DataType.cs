@@ -8,6 +8,10 @@ namespace Com.CalriNo.TickUpDownVolume
 
         AsynchronousBackFill = 2,
 
-        TpoBackFill = 3
+        TpoBackFill = 3,
+
+        Tpo = TpoBackFill,
+
+        Append = TpoBackFill
     }
 }

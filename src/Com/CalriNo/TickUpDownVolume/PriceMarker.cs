@@ -23,6 +23,10 @@ namespace Com.CalriNo.TickUpDownVolume
         MultipleSell = 0x0040,
         [MarkerVolumeApplicability(TickType.Up)]
         MultipleBuy = 0x0080,
+        [MarkerVolumeApplicability(TickType.Down)]
+        SellImbalance = 0x0100,
+        [MarkerVolumeApplicability(TickType.Up)]
+        BuyImbalance = 0x0200,
 
         [MarkerVolumeApplicability(TickType.Total)]
         MvpPercent = 0x0400,
@@ -30,5 +34,17 @@ namespace Com.CalriNo.TickUpDownVolume
         ExhaustedAuction = 0x0800,
         [MarkerVolumeApplicability(TickType.Total)]
         ExhaustedAuctionCovered = 0x1000,
+        [MarkerVolumeApplicability(TickType.Down)]
+        SellAuction = 0x2000,
+        [MarkerVolumeApplicability(TickType.Up)]
+        BuyAuction = 0x4000,
+        [MarkerVolumeApplicability(TickType.Down)]
+        SellDeltaImbalance = 0x8000,
+        [MarkerVolumeApplicability(TickType.Up)]
+        BuyDeltaImbalance = 0x10000,
+        [MarkerVolumeApplicability(TickType.Down)]
+        SellHighVolume = 0x20000,
+        [MarkerVolumeApplicability(TickType.Up)]
+        BuyHighVolume = 0x40000,
     }
 }

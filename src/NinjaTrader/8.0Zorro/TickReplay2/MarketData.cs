@@ -1,4 +1,3 @@
-using Com.CalriNo.Indicator;
 using Com.CalriNo.Util;
 using NinjaTrader.Data;
 using System;

@@ -540,7 +540,7 @@ namespace Com.AuctionDashboard.Strategies
 
         private void handleBeforeNewBar(object sender, SessionData.BeforeNewBarEventArgs e)
             {
-            if(e.NewBar.DataType >= DataInterval.InvalidType)
+            if(e.NewBar.DataType >= DataType.Append)
                 return;
             BarData priorBar;
             ITrueAuctionDelta priorBarTaDelta;
@@ -612,7 +612,7 @@ namespace Com.AuctionDashboard.Strategies
             ITrueAuctionDelta priorBarTaDelta = null;
             foreach(BarData bar in SessionData.BarDataByBar.Values)
                 {
-                if(bar.DataType < DataInterval.InvalidType)
+                if(bar.DataType < DataType.Append)
                     {
                     BarTaDelta taDelta = new BarTaDelta(this, currentSessionAverages, bar, priorBarTaDelta);
                     bar.Tag(BarTaDeltaKey, taDelta);

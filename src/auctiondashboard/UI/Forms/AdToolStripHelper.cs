@@ -482,7 +482,7 @@ namespace Com.AuctionDashboard.UI.Forms
             viewsMenu.Text = AdResources.ViewsMenu_Text;
 
             ToolStripMenuItem linkSubMenu = new ToolStripMenuItem();
-            if (AdProps.Chart.LinkedChartId != LinkedChartIdTypes.None)
+            if (AdProps.Chart.LinkedChartId != LinkedChartId.Unlinked)
             {
                 linkSubMenu.BackColor = AdPlots.GetLinkedChartIdColor(AdProps.Chart.LinkedChartId);
             }

@@ -256,7 +256,7 @@ namespace Com.AuctionDashboard.UI
 
                         float y = AdChartControl.GetYByValue(AdBars, priceMarker.Price) - Args.PixPerTickHalf;
 
-                        if (priceMarker.HighlightColor != AdLinkedChartIds.None)
+                        if (priceMarker.HighlightColor != LinkedChartId.Unlinked)
                         {
                             backBrush.Color = Color.FromArgb(AdPlots.GetAlphaValue(AdPlotElements.Alpha.Low), AdPlots.GetLinkedChartIdColor(priceMarker.HighlightColor));
                             FillRect(x, y, Bounds.Right - x + 1, Math.Max(1, Args.PixPerTick), backBrush);

@@ -1,0 +1,6 @@
+namespace Com.CalriNo.MarketData
+{
+    internal interface ICompositeSortedOfCompositePairs : ISortedOfCompositePairs
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Com.CalriNo.TickUpDownVolume
+{
+    internal interface IPriceMarkerStrategyType
+    {
+    }
+}
