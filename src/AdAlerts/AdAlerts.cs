@@ -125,7 +125,7 @@ namespace Com.AuctionDashboard.UI
 					buttonStripPopupButton.PopupContextMenuStrip( buttonStripContextMenuStrip );
 					return true;
 				},
-				AdResources.Image_AlertsPopUp_2 );
+				AdResources.Image_AlertsPopUp_2, null, null );
 
 			buildButtonStripContextMenuStrip();
 
@@ -837,7 +837,7 @@ namespace Com.AuctionDashboard.UI
 		protected override bool OnTryConsumeClick( AdEventManager.AdMouseEventArgs evt )
 		{
 			if ( MouseGestures.IsGestureModifiers( MouseGestures.MouseGesture.PopUpContextMenu, evt.Control, evt.Shift,
-				evt.Alt ) )
+				evt.Alt, false ) )
 			{
 				PopupContextMenuStrip( buttonStripContextMenuStrip, evt.Location, ToolStripDropDownDirection.Left );
 				return true;
@@ -847,7 +847,7 @@ namespace Com.AuctionDashboard.UI
 			if ( !AdChart.TryGetPriceClicked( evt.Location, out price ) ) return false;
 
 			if ( MouseGestures.IsGestureModifiers( MouseGestures.MouseGesture.AddElementAtPrice, evt.Control, evt.Shift,
-				evt.Alt ) )
+				evt.Alt, false ) )
 			{
 				AdActions.Alerts_NewAlertAtPrice action =
 					(AdActions.Alerts_NewAlertAtPrice)AdActions.GetAction( typeof( AdActions.Alerts_NewAlertAtPrice ) );

@@ -234,7 +234,7 @@ namespace Com.AuctionDashboard.UI {
 				if (this.ProfileStyle == 3) {
 					this.segmentRect.X = this.ProfileX;
 				}
-				foreach (var priceData in this.SortedPrices.GetRangeEnumerator(Math.Max(this.MinPlotPrice, this.Args.Min), Math.Min(this.MaxPlotPrice, this.Args.Max))) {
+				foreach (var priceData in Com.CalriNo.Util.CollectionsUtil.ToIEnumerable(this.SortedPrices.GetRangeEnumerator(Math.Max(this.MinPlotPrice, this.Args.Min), Math.Min(this.MaxPlotPrice, this.Args.Max)))) {
 					this.PriceData = priceData;
 
 					this.DownVolume    = this.GetVolume(TickType.Down);

@@ -73,6 +73,14 @@ namespace Com.AuctionDashboard.UI {
     
     public class SessionVaMarker : AdPriceMarker {
       public SessionVaMarker() { }
+      internal SessionVaMarker(double price, int vaPoint, NinjaTrader.Indicator.AuctionDashboard ad)
+        : base(price, vaText(vaPoint, false), ad.AdPlots.BlackLeftPointer, AdPriceMarkerType.CurrentSessionVaMarker, -1, vaText(vaPoint, true), ad) {
+        VaPoint = vaPoint;
+      }
+      private static string vaText(int vaPoint, bool chartText) {
+        string name = "AdPriceMarker_SessionVaMarker_" + new[] { "Poc", "VaHigh", "VaLow" }[vaPoint] + (chartText ? "_ChartText" : "");
+        return Com.AuctionDashboard.Resources.AdResources.ResourceManager.GetString(name, Com.AuctionDashboard.Resources.AdResources.Culture);
+      }
       public int VaPoint { get; set; }
       internal static bool IsPoc(AdPriceMarker marker) {
         return (marker is SessionVaMarker && ((SessionVaMarker)marker).VaPoint == 0);
@@ -89,6 +97,15 @@ namespace Com.AuctionDashboard.UI {
     
     public class SessionOhlcMarker : AdPriceMarker {
       public SessionOhlcMarker() { }
+      internal SessionOhlcMarker(double price, int ohlc, bool isPriorSession, NinjaTrader.Indicator.AuctionDashboard ad)
+        : base(price, ohlcText(ohlc, isPriorSession, false), ad.AdPlots.BlackLeftPointer, isPriorSession ? AdPriceMarkerType.PriorSessionOhlcMarker : AdPriceMarkerType.CurrentSessionOhlMarker, -1, ohlcText(ohlc, isPriorSession, true), ad) {
+        Ohlc = ohlc;
+        IsPriorSession = isPriorSession;
+      }
+      private static string ohlcText(int ohlc, bool isPriorSession, bool chartText) {
+        string name = "AdPriceMarker_SessionOhlcMarker_" + (isPriorSession ? "Prior" : "Current") + new[] { "Open", "High", "Low", "Close" }[ohlc] + (chartText ? "_ChartText" : "");
+        return Com.AuctionDashboard.Resources.AdResources.ResourceManager.GetString(name, Com.AuctionDashboard.Resources.AdResources.Culture);
+      }
       public int Ohlc { get; set; }
       public bool IsPriorSession { get; set; }
       internal static bool IsOpen(AdPriceMarker marker) {

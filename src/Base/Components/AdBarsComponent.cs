@@ -57,7 +57,7 @@ namespace Com.AuctionDashboard.UI
                                                                                 popUpPopUpContextMenuStrip();
                                                                                 return true;
                                                                               },
-                                        AdResources.Image_BarsPopUp_3 );
+                                        AdResources.Image_BarsPopUp_3, null, null );
 
       clickedPriceMenuItem = new ToolStripMenuItem( AdResources.BuySellPrint_ClickedPrice_Text );
       clickedBarMenuItem = new ToolStripMenuItem( AdResources.BuySellPrint_ClickedBar_Text );
@@ -533,7 +533,7 @@ namespace Com.AuctionDashboard.UI
     // Consume a click event on the bars, returning false if not handled
     protected override bool OnTryConsumeClick( AdEventManager.AdMouseEventArgs evt )
     {
-      if ( AdShortcutKeys.MouseGestures.IsGestureModifiers( AdShortcutKeys.MouseGestures.MouseGesture.PopUpContextMenu, evt.Control, evt.Shift, evt.Alt ) )
+      if ( AdShortcutKeys.MouseGestures.IsGestureModifiers( AdShortcutKeys.MouseGestures.MouseGesture.PopUpContextMenu, evt.Control, evt.Shift, evt.Alt, false ) )
       {
         double price;
         int barIdx;
@@ -565,7 +565,7 @@ namespace Com.AuctionDashboard.UI
         popUpPopUpContextMenuStrip( evt.Location, priceDataClicked, barDataClicked );
         return true;
       }
-      else if ( AdShortcutKeys.MouseGestures.IsGestureModifiers( AdShortcutKeys.MouseGestures.MouseGesture.AddElementAtPrice, evt.Control, evt.Shift, evt.Alt ) )
+      else if ( AdShortcutKeys.MouseGestures.IsGestureModifiers( AdShortcutKeys.MouseGestures.MouseGesture.AddElementAtPrice, evt.Control, evt.Shift, evt.Alt, false ) )
       {
         double price;
         int barIdx;

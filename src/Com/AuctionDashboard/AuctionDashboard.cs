@@ -1358,13 +1358,13 @@ namespace NinjaTrader.Indicator
 }
 
 #region NinjaScript generated code. Neither change nor remove.
-// NinjaTrader 7 appends these to "partial class Strategy"; against the stand-in they go to the project's own Strategy subclass,
-// which Add()s the indicator to its bars itself.
+// NinjaTrader 7 appends this to "partial class Strategy"; against the stand-in it goes to the project's own Strategy subclass,
+// which Add()s the indicator itself. The stand-in calculates an indicator on the strategy's bars, so there is one input to cache for.
 namespace Com.AuctionDashboard.NinjaScript
 {
     public abstract partial class AdStrategy
     {
-        private NinjaTrader.Indicator.AuctionDashboard[] cacheAuctionDashboard = null;
+        private NinjaTrader.Indicator.AuctionDashboard cacheAuctionDashboard = null;
 
         /// <summary>
         /// The Auction Dashboard™ indicator. See www.chart-addon.example for more.
@@ -1372,28 +1372,12 @@ namespace Com.AuctionDashboard.NinjaScript
         /// <returns></returns>
         public NinjaTrader.Indicator.AuctionDashboard AuctionDashboard()
         {
-            return AuctionDashboard(Input);
-        }
-
-        /// <summary>
-        /// The Auction Dashboard™ indicator. See www.chart-addon.example for more.
-        /// </summary>
-        /// <returns></returns>
-        public NinjaTrader.Indicator.AuctionDashboard AuctionDashboard(NinjaTrader.Data.IDataSeries input)
-        {
             if (cacheAuctionDashboard != null)
-                for (int idx = 0; idx < cacheAuctionDashboard.Length; idx++)
-                    if (cacheAuctionDashboard[idx].Input == input)
-                        return cacheAuctionDashboard[idx];
+                return cacheAuctionDashboard;
 
             NinjaTrader.Indicator.AuctionDashboard indicator = new NinjaTrader.Indicator.AuctionDashboard();
             indicator.CalculateOnBarClose = CalculateOnBarClose;
-
-            NinjaTrader.Indicator.AuctionDashboard[] tmp = new NinjaTrader.Indicator.AuctionDashboard[cacheAuctionDashboard == null ? 1 : cacheAuctionDashboard.Length + 1];
-            if (cacheAuctionDashboard != null)
-                cacheAuctionDashboard.CopyTo(tmp, 0);
-            tmp[tmp.Length - 1] = indicator;
-            cacheAuctionDashboard = tmp;
+            cacheAuctionDashboard = indicator;
             return indicator;
         }
     }

@@ -44,7 +44,7 @@ namespace Com.AuctionDashboard {
 	internal enum AdStrategiesEventArgsState {
 		StrategiesSettingsChanged,
 		ApvSettingsChanged,
-		ApvPeriodChanged,
+		ApvPeriodChanged = ApvSettingsChanged,
 		MvpPercentChanged,
 		BarsHeatSettingsChanged,
 		CompositesSettingsChanged,

@@ -1014,7 +1014,7 @@ namespace Com.AuctionDashboard.UI {
 						adComposites.popUpCompositeContextMenuStrip();
 						return true;
 					},
-					AdResources.Image_HorizontalUpPopup); 
+					AdResources.Image_HorizontalUpPopup, null, null); 
 
 				PopUpButton.Highlighted = IsExpanded;
 				AddChild(PopUpButton);
@@ -1213,7 +1213,7 @@ namespace Com.AuctionDashboard.UI {
 					stringBuilder.Append("  ");
 					stringBuilder.Append(AdPlots.FormatPlusMinus(delta, false)).Append("  ").Append(deltaPercent.ToString("P0"));
 				}
-				DrawMinMaxDelta(delta, Composite.MinMarketDelta, Composite.MaxMarketDelta, stringBuilder.ToString(), Math.Abs(deltaPercent) >= 0.67, Bounds.X, Bounds.Y + (AdPlots.DeltaRectHeight) + 1, Bounds.Width, AdPlots.DeltaRectHeight, 2);
+				DrawMinMaxDelta(delta, (float)Composite.MinMarketDelta, (float)Composite.MaxMarketDelta, stringBuilder.ToString(), Math.Abs(deltaPercent) >= 0.67, Bounds.X, Bounds.Y + (AdPlots.DeltaRectHeight) + 1, Bounds.Width, AdPlots.DeltaRectHeight, 2);
 
 
 				delta = Composite.CompositeBarData.AbsorbedBids - Composite.CompositeBarData.AbsorbedOffers;
@@ -1229,7 +1229,7 @@ namespace Com.AuctionDashboard.UI {
 					stringBuilder.Append(AdPlots.FormatPlusMinus(delta, false));
 				}
 
-				DrawMinMaxDelta(delta, Composite.MinAbsorptionDelta, Composite.MaxAbsorptionDelta, stringBuilder.ToString(), Math.Abs(deltaPercent) >= 0.67, Bounds.X, Bounds.Y, Bounds.Width, AdPlots.DeltaRectHeight, 2);
+				DrawMinMaxDelta(delta, (float)Composite.MinAbsorptionDelta, (float)Composite.MaxAbsorptionDelta, stringBuilder.ToString(), Math.Abs(deltaPercent) >= 0.67, Bounds.X, Bounds.Y, Bounds.Width, AdPlots.DeltaRectHeight, 2);
 			}
 
 			protected override bool OnTryConsumeClick(AdEventManager.AdMouseEventArgs evt)

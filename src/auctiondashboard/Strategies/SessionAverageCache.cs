@@ -112,7 +112,7 @@ namespace Com.AuctionDashboard.Strategies
 		
 		private void handleStrategiesEvent(object sender, AdStrategiesEventArgs e)
 		{
-			if (e.State == State.DataLoaded) {
+			if (e.State == AdStrategiesEventArgsState.ApvSettingsChanged) {
 				lock(MarketDataTreeLock) {
 					resetAll();
 				}

@@ -266,8 +266,8 @@ namespace Com.AuctionDashboard.UI
                 if (changed) OnPropertyChanged("IsOneClickChartTradingEnabled");
             })
                 .Start(
-                    millisecondsDelayStart: 75,
-                    millisecondsDelayEnabled: 3000);
+                    dueTime: 75,
+                    period: 3000);
         }
 
         private string getResourceStateString() {

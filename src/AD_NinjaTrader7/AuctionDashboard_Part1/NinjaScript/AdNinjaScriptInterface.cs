@@ -164,7 +164,7 @@ namespace Com.AuctionDashboard.NinjaScript
 
 
 
-        internal void AddAdIndicators(AdIndicator[] adIndicators)
+        internal void AddAdIndicators(params AdIndicator[] adIndicators)
         {
             lock (EventLock)
             {
@@ -178,7 +178,7 @@ namespace Com.AuctionDashboard.NinjaScript
             lock (EventLock) { adIndicators.Remove(adIndicator); }
         }
 
-        internal void AddAdStrategies(AdStrategy[] adStrategies)
+        internal void AddAdStrategies(params AdStrategy[] adStrategies)
         {
             lock (EventLock)
             {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Com.AuctionDashboard.Resources;
-using Com.AuctionDashboard.UI.AdPropertyView;
+using static Com.AuctionDashboard.AdPropertyView;
 using static Com.AuctionDashboard.UI.AdPlotElements;
 using Com.CalriNo.Util;
 

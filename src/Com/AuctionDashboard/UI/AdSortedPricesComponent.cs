@@ -244,6 +244,13 @@ namespace Com.AuctionDashboard.UI
       }
     }
 
+    // Volume text at the price: the total, or the sell (bid) or buy (ask) volume; null when there is none.
+    protected string GetPriceText(bool asSell)
+    {
+      long volume = (long)(IsDrawingTotal ? TotalVolume : asSell ? DownVolume : UpVolume);
+      return volume != 0 ? AdPlots.FormatNoMinus(volume, false) : null;
+    }
+
     protected void DrawPriceText(bool asSell)
     {
       string priceText = GetPriceText(asSell);

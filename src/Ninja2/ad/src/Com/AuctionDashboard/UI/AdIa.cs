@@ -347,7 +347,7 @@ namespace Com.AuctionDashboard.UI
 												sessionDataBar.AddAllVolume(bar);
 											}
 										}
-										Ad.AdMarketData.MarketDataManager.RewindCumVolumes(sessionDataBar);
+										Ad.AdMarketData.MarketDataManager.RewindCumVolumes<BarData, PriceData>(sessionDataBar);
 									}
 								}
 							}
