@@ -584,17 +584,17 @@ namespace Com.AuctionDashboard.UI
 
         private Brush selectDeltaRectBrush(double buySellNeutral, bool bright, bool useAlpha)
         {
-            return AdPlots.BuySellBrush(buySellNeutral, bright ? AdPlotElements.Brightness.Bright210 : AdPlotElements.Brightness.Dim98, useAlpha ? AdPlotElements.Alpha.Medium175 : AdPlotElements.Alpha.Opaque);
+            return AdPlots.BuySellBrush(buySellNeutral, bright ? AdPlotElements.Brightness.MediumBright : AdPlotElements.Brightness.Dim, useAlpha ? AdPlotElements.Alpha.Medium : AdPlotElements.Alpha.Opaque);
         }
 
         private Brush selectDeltaRectBrushDim(double buySellNeutral, bool bright, bool useAlpha)
         {
-            return AdPlots.BuySellBrush(buySellNeutral, bright ? AdPlotElements.Brightness.Dim98 : AdPlotElements.Brightness.XDim50, useAlpha ? AdPlotElements.Alpha.Medium175 : AdPlotElements.Alpha.Opaque);
+            return AdPlots.BuySellBrush(buySellNeutral, bright ? AdPlotElements.Brightness.Dim : AdPlotElements.Brightness.XDim, useAlpha ? AdPlotElements.Alpha.Medium : AdPlotElements.Alpha.Opaque);
         }
 
         private Pen selectDeltaRectPen(double buySellNeutral, bool bright, bool useAlpha)
         {
-            return AdPlots.BuySellPen(buySellNeutral, bright ? AdPlotElements.Brightness.Bright210 : AdPlotElements.Brightness.Dim98, useAlpha ? AdPlotElements.Alpha.Medium175 : AdPlotElements.Alpha.Opaque);
+            return AdPlots.BuySellPen(buySellNeutral, bright ? AdPlotElements.Brightness.MediumBright : AdPlotElements.Brightness.Dim, useAlpha ? AdPlotElements.Alpha.Medium : AdPlotElements.Alpha.Opaque);
         }
 
         private void drawDeltaText(double delta, Brush textBrush, float rectX, float rectY, float rectWidth, bool useFormattedText, int maxDigitsBeforeRounding, int alignment)

@@ -27,11 +27,7 @@ namespace Com.AuctionDashboard.Strategies
 		{
 			AtPriceDeltas		= 0,
 			AuctionDeltas		= 1,
-			TrueAuctionDeltas	= 2,
-
-			AskBidDelta			= AtPriceDeltas,
-			AuctionDelta		= AuctionDeltas,
-			TrueAuctionDelta	= TrueAuctionDeltas
+			TrueAuctionDeltas	= 2
 		}
 
 

@@ -143,10 +143,10 @@ namespace Com.AuctionDashboard {
                     AdProps.Deltas.DeltaScale,
                     (
                         AdProps.Deltas.WeightDeltaScale ?
-                        DeltaStrengthPriceMarkerStrategy.MeasuredDelta.TrueAuctionDelta :
+                        DeltaStrengthPriceMarkerStrategy.MeasuredDelta.TrueAuctionDeltas :
                         AdProps.Deltas.UseAuctionDeltas ?
-                        DeltaStrengthPriceMarkerStrategy.MeasuredDelta.AuctionDelta :
-                        DeltaStrengthPriceMarkerStrategy.MeasuredDelta.AskBidDelta
+                        DeltaStrengthPriceMarkerStrategy.MeasuredDelta.AuctionDeltas :
+                        DeltaStrengthPriceMarkerStrategy.MeasuredDelta.AtPriceDeltas
                     ),
                     (
                         AdProps.Deltas.WeightDeltaScale ?

@@ -840,17 +840,17 @@ namespace Com.AuctionDashboard.UI
         {
             if (volumeChangeLingering && volumeChange < 0)
             {
-                drawRect(priceRect, AdPlots.BuySellBrush(priceData.IsAsk ? -1 : 1, highVolumeChangeLingering ? AdPlotElements.Brightness.Opaque : AdPlotElements.Brightness.Brightish, AdPlotElements.Alpha.MediumLow), AdPlots.NegativeDeltaPen);
+                drawRect(priceRect, AdPlots.BuySellBrush(priceData.IsAsk ? -1 : 1, highVolumeChangeLingering ? AdPlotElements.Brightness.Bright : AdPlotElements.Brightness.Brightish, AdPlotElements.Alpha.MediumLow), AdPlots.NegativeDeltaPen);
             }
             else if (volumeChangeLingering && volumeChange > 0)
             {
                 if (priceData.IsAsk)
                 {
-                    drawRect(priceRect, AdPlots.SellBrush(highVolumeChangeLingering ? AdPlotElements.Brightness.Opaque : AdPlotElements.Brightness.Brightish, AdPlotElements.Alpha.MediumLow), AdPlots.SellPen(AdPlotElements.Brightness.Bright, AdPlotElements.Alpha.Opaque));
+                    drawRect(priceRect, AdPlots.SellBrush(highVolumeChangeLingering ? AdPlotElements.Brightness.Bright : AdPlotElements.Brightness.Brightish, AdPlotElements.Alpha.MediumLow), AdPlots.SellPen(AdPlotElements.Brightness.Bright, AdPlotElements.Alpha.Opaque));
                 }
                 else
                 {
-                    drawRect(priceRect, AdPlots.BuyBrush(highVolumeChangeLingering ? AdPlotElements.Brightness.Opaque : AdPlotElements.Brightness.Brightish, AdPlotElements.Alpha.MediumLow), AdPlots.BuyPen(AdPlotElements.Brightness.Bright, AdPlotElements.Alpha.Opaque));
+                    drawRect(priceRect, AdPlots.BuyBrush(highVolumeChangeLingering ? AdPlotElements.Brightness.Bright : AdPlotElements.Brightness.Brightish, AdPlotElements.Alpha.MediumLow), AdPlots.BuyPen(AdPlotElements.Brightness.Bright, AdPlotElements.Alpha.Opaque));
                 }
             }
             else

@@ -440,12 +440,7 @@ namespace Com.AuctionDashboard.UI
             Medium          = 142,
             MediumDim2      = 120,
             Dim             = 98,
-            XDim            = 50,
-
-            Opaque          = Bright,
-            Bright210       = MediumBright,
-            Dim98           = Dim,
-            XDim50          = XDim
+            XDim            = 50
         };
 
         internal enum Alpha
@@ -455,9 +450,7 @@ namespace Com.AuctionDashboard.UI
             Medium          = 175,              // This is the standard existing value everywhere for buy/sell-related faded candle and profile coloring.
             MediumLow       = 142,
             Low             = 109,
-            XLow            = 45,               // This is the standard existing value everywhere for candle-outline faded coloring.
-
-            Medium175       = Medium
+            XLow            = 45                // This is the standard existing value everywhere for candle-outline faded coloring.
         };
 
         internal enum HintAlpha
