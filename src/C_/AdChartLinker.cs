@@ -29,6 +29,11 @@ namespace Com.AuctionDashboard
             AdEvents.ChartEvent -= handleAdChartEvent;
 
             AdProps.PostPropertyChanged -= handlePostPropertyChanged;
+
+            lock (linkedGroups)
+                foreach (LinkedChartId key in new List<LinkedChartId>(linkedGroups.Keys))
+                    if (linkedGroups[key].Remove(Ad) && linkedGroups[key].Count == 0)
+                        linkedGroups.Remove(key);
         }
 
         private void handleAdChartEvent(object sender, AdChartEventArgs e)

@@ -766,16 +766,20 @@ namespace NinjaTrader.Indicator
             #endregion Initialize All
 
             AdIndicator[] indicatorsCopy;
+            AdStrategy[] strategiesCopy;
             lock (ntLifeTimeLock)
             {
                 adIsInitialized = true;
                 indicatorsCopy = adIndicators.ToArray();
                 adIndicators.Clear();
+                strategiesCopy = adStrategies.ToArray();
+                adStrategies.Clear();
             }
 
             #region Task: AdNinjaScriptInterface
             AdNinjaScriptInterface.Initialize();
             AdNinjaScriptInterface.AddAdIndicators(indicatorsCopy);
+            AdNinjaScriptInterface.AddAdStrategies(strategiesCopy);
             #endregion Task
 
             AdEvents.InvokeEvent<AdEventArgsState>(this, new AdEventArgs(AdEventArgsState.Initialized));

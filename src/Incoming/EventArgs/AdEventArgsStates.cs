@@ -11,10 +11,10 @@ namespace Com.AuctionDashboard {
 	}
 
 	internal enum AdAvEventArgsState {
-		PropertiesChanged,
-		TypeChanged,
 		VisibilityChanged,
-		DisplayChanged,
+		PropertiesChanged = VisibilityChanged,
+		TypeChanged = VisibilityChanged,
+		DisplayChanged = VisibilityChanged,
 		SizesChanged,
 		RefreshRateChanged,
 		EventLingerChanged,
@@ -31,11 +31,11 @@ namespace Com.AuctionDashboard {
 	internal enum AdFilterEventArgsState {
 		Initialize,
 		Initialized,
-		SettingChanged,
-		FilterChanged,
 		FilterSettingsChanged,
-		FilterOnOffChanged,
 		OnOffChanged,
+		SettingChanged = OnOffChanged,
+		FilterChanged = OnOffChanged,
+		FilterOnOffChanged = OnOffChanged,
 		SizeChanged,
 		UseAggregationChanged,
 		LiiFilterSettingsChanged
@@ -53,24 +53,24 @@ namespace Com.AuctionDashboard {
 	}
 
 	internal enum AdDeltasEventArgsState {
-		SettingsChanged,
-		DeltasSettingsChanged,
 		DeltaDisplayChanged,
 		DeltaScaleChanged,
-		Algorithm,
+		SettingsChanged = DeltaScaleChanged,
+		DeltasSettingsChanged = DeltaScaleChanged,
+		Algorithm = DeltaScaleChanged,
 		TrueAuctionDeltaSettingsChanged
 	}
 
 	internal enum AdBarsEventArgsState {
 		Initialized,
 		BarsSettingsChanged,
-		ChartingChanged
+		ChartingChanged = BarsSettingsChanged
 	}
 
 	internal enum AdSessionProfilesEventArgsState {
 		SessionProfilesSettingsChanged,
 		VisibilityChanged,
-		HideChanged,
+		HideChanged = VisibilityChanged,
 		DisplayStyleChanged,
 		ProfileSelectionChanged,
 		AutoScaleChanged
@@ -94,14 +94,14 @@ namespace Com.AuctionDashboard {
 
 	internal enum AdOneClickChartTradingEventArgsState {
 		OneClickChartTradingSettingsChanged,
-		EnabledStatusChanged,
-		IsUserOneClickChartTradingEnabled
+		IsUserOneClickChartTradingEnabled = OneClickChartTradingSettingsChanged,
+		EnabledStatusChanged
 	}
 
 	internal enum AdChartControlEventArgsState {
-		KnownChartControlPropertyChanged,
-		SizeChanged,
 		ChartBoundsChanged,
+		KnownChartControlPropertyChanged = ChartBoundsChanged,
+		SizeChanged = ChartBoundsChanged,
 		ChartVisibleBarsChanged,
 		ChartXScaleChanged,
 		ChartYScaleChanged
@@ -110,13 +110,13 @@ namespace Com.AuctionDashboard {
 	internal enum AdPlotElementsEventArgsState {
 		PreAll,
 		Cleared,
-		PlotElementAdded,
-		PlotElementsAdded,
-		SettingChanged,
 		ColorsChanged,
-		FontsChanged,
-		UiFontChanged,
 		FontsAndSizesChanged,
-		RefreshGraphics
+		PlotElementAdded = FontsAndSizesChanged,
+		PlotElementsAdded = FontsAndSizesChanged,
+		SettingChanged = FontsAndSizesChanged,
+		FontsChanged = FontsAndSizesChanged,
+		UiFontChanged = FontsAndSizesChanged,
+		RefreshGraphics = FontsAndSizesChanged
 	}
 } // end of namespace Com.AuctionDashboard.

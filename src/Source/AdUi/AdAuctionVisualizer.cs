@@ -57,6 +57,7 @@ namespace Com.AuctionDashboard.UI
 		#region Event handling		
 		private void handleAvEvent(object sender, AdAvEventArgs e) {
 			switch (e.State) {
+				case AdAvEventArgsState.VisibilityChanged:
 				case AdAvEventArgsState.ShowLiiChanged:
 				case AdAvEventArgsState.IaDisplayModeChanged:
 					setVisibility();

@@ -82,9 +82,6 @@ namespace Com.AuctionDashboard
 			PlotElementsEvent = null;
 			AdEvent = null;
 
-			// Release all handlers of the CrossChart static event
-			CrossChartEventManager.Dispose();
-
 			mainThreadinvoker = null;
 		}	
 

@@ -84,9 +84,10 @@ namespace Com.CalriNo.Util
                             }
                             while (handlingEventsCount > handlingEvents.Count)
                             {
-                                if (flushGates.Count > 0 && ReferenceEquals(events.Peek(), flushGates.Peek().Evt))
+                                for (int i = flushGates.Count; i > 0; i--)
                                 {
-                                    flushGates.Dequeue().Flush();
+                                    FlushGate<TEvent> flushGate = flushGates.Dequeue();
+                                    if (ReferenceEquals(events.Peek(), flushGate.Evt)) flushGate.Flush(); else flushGates.Enqueue(flushGate);
                                 }
                                 events.Dequeue();
                                 handlingEventsCount--;
