@@ -17,6 +17,7 @@ namespace NinjaTrader.Gui.Chart
 		QuantityUpDown nudQuantity;
 		bool chartTraderEnabled;
 		Point mouse = new Point(-1, -1);
+		readonly ToolStripMenuItem[] orderItems = new ToolStripMenuItem[3];
 
 		public bool ChartTraderSupported
 		{
@@ -105,7 +106,7 @@ namespace NinjaTrader.Gui.Chart
 			get { return cboAccount.SelectedItem as Account; }
 		}
 
-		/// <summary>Offers the orders at the price under the mouse.</summary>
+		/// <summary>Offers the orders at the price under the mouse, in the same three menu items each time.</summary>
 		void contextMenuStripOpening(object sender, CancelEventArgs e)
 		{
 			ContextMenuStrip.Items.Clear();
@@ -114,27 +115,32 @@ namespace NinjaTrader.Gui.Chart
 			{
 				double price = Bars.Instrument.MasterInstrument.Round2TickSize(getValueByY(ChartPanel.PointToClient(Cursor.Position).Y));
 				bool belowMarket = price <= Bars.GetClose(count - 1);
-				addOrderItem(belowMarket ? OrderAction.Buy : OrderAction.Sell, OrderType.Limit, price);
-				addOrderItem(belowMarket ? OrderAction.Sell : OrderAction.Buy, OrderType.Stop, price);
-				addOrderItem(belowMarket ? OrderAction.Sell : OrderAction.Buy, OrderType.StopLimit, price);
+				setOrderItem(0, belowMarket ? OrderAction.Buy : OrderAction.Sell, OrderType.Limit, price);
+				setOrderItem(1, belowMarket ? OrderAction.Sell : OrderAction.Buy, OrderType.Stop, price);
+				setOrderItem(2, belowMarket ? OrderAction.Sell : OrderAction.Buy, OrderType.StopLimit, price);
 			}
 			e.Cancel = ContextMenuStrip.Items.Count == 0;
 		}
 
-		void addOrderItem(OrderAction orderAction, OrderType orderType, double price)
+		void setOrderItem(int index, OrderAction orderAction, OrderType orderType, double price)
 		{
-			Order order = new Order(Bars.Instrument, orderAction, orderType, (int)nudQuantity.Value,
-				orderType == OrderType.Stop ? 0 : price, orderType == OrderType.Limit ? 0 : price);
-			ToolStripMenuItem item = new ToolStripMenuItem(order.ToString());
-			item.Click += (sender, e) =>
+			ToolStripMenuItem item = orderItems[index];
+			if (item == null)
 			{
-				Account account = selectedAccount;
-				if (account != null)
+				item = orderItems[index] = new ToolStripMenuItem();
+				item.Click += (sender, e) =>
 				{
-					account.Orders.Add(order);
-					ChartPanel.Invalidate();
-				}
-			};
+					Account account = selectedAccount;
+					if (account != null)
+					{
+						account.Orders.Add((Order)item.Tag);
+						ChartPanel.Invalidate();
+					}
+				};
+			}
+			item.Tag = new Order(Bars.Instrument, orderAction, orderType, (int)nudQuantity.Value,
+				orderType == OrderType.Stop ? 0 : price, orderType == OrderType.Limit ? 0 : price);
+			item.Text = item.Tag.ToString();
 			ContextMenuStrip.Items.Add(item);
 		}
 
