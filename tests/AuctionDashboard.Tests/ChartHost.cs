@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Com.AuctionDashboard;
@@ -121,6 +122,27 @@ namespace AuctionDashboard.Tests
 		internal void OnUi(Action action)
 		{
 			Chart.Invoke(action);
+		}
+
+		/// <summary>Runs the action on the UI thread with the modifier keys held (Mono's X11 keyboard state).</summary>
+		internal void WithModifiers(Keys modifiers, Action action)
+		{
+			OnUi(() =>
+			{
+				object keyboard = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				byte[] keyStates = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
+				int[] virtualKeys = { 0x11, 0x10, 0x12 };
+				Keys[] keys = { Keys.Control, Keys.Shift, Keys.Alt };
+				for (int i = 0; i < 3; i++) keyStates[virtualKeys[i]] = (modifiers & keys[i]) != 0 ? (byte)0x80 : (byte)0;
+				try
+				{
+					action();
+				}
+				finally
+				{
+					foreach (int virtualKey in virtualKeys) keyStates[virtualKey] = 0;
+				}
+			});
 		}
 
 		/// <summary>Runs the indicator's action on the UI thread, as its menu item does, up to a modal dialog it opens; returns it.</summary>

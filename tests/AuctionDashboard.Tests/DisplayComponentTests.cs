@@ -156,6 +156,19 @@ namespace AuctionDashboard.Tests
 		}
 
 		[Fact]
+		public void ThePriorSessionsDialogTakesATypedValueOnOk()
+		{
+			using (var host = new ChartHost())
+			{
+				host.Run<A.SessionProfiles_ShowPriorSessionsDialog>();
+				Form dialog = host.OpenForm<AdNumericUpDownDialog>();
+				host.OnUi(() => dialog.Controls.Find("inputNumericUpDown", true).Single().Controls.OfType<TextBox>().Single().Text = "2");
+				host.Press(dialog, "okButton");
+				ChartHost.Until(() => host.Ad.AdProps.SessionProfiles.PriorSessions == 2, "two prior sessions");
+			}
+		}
+
+		[Fact]
 		public void TheApvsFormShowsTheChosenSessionAveragesInTheApvsBox()
 		{
 			using (var host = new ChartHost())

@@ -73,16 +73,20 @@ namespace AuctionDashboard.Tests
 
 		// Job 2
 		[Fact]
-		public void TheFilterButtonTurnsTheFilterOnAndOnlyTradesOfTheFilterSizeCountAsFilteredVolume()
+		public void TheFilterButtonTurnsTheFilterOnRepaintsTheChartAndOnlyTradesOfTheFilterSizeCountAsFilteredVolume()
 		{
 			using (var host = new ChartHost())
 			{
 				AdAction filter = host.OnUi(() => host.Ad.AdActions.GetAction(typeof(AdActions.Filter_OnOffVerbose)));
 				host.OnUi(() => host.Ad.AdProps.Filter.FilterSize = 3);
 				Assert.Contains("3", host.OnUi(() => filter.Text));
+				int paints = 0;
+				System.Threading.Thread.Sleep(1000);	// the host's own repaint after the played data (ChartControl.RefreshSeconds) is done
+				host.OnUi(() => { host.Chart.ChartControl.ChartPanel.Update(); host.Chart.ChartControl.ChartPanel.Paint += (s, e) => paints++; });
 				host.OnUi(() => filter.Run());
 				Assert.True(host.Ad.AdProps.Filter.FilterOn);
 				Until(() => host.OnUi(() => filter.Checked), "the filter button shows the filter on");
+				Until(() => host.OnUi(() => paints) > 0, "the chart repaints by itself, with no new data");
 				lock (host.Ad.AdMarketData.MarketDataTreeLock)
 				{
 					BarData bar = host.Ad.AdMarketData.SessionData.LastBarOfSession;

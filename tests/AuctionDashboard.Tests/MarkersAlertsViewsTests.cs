@@ -84,6 +84,24 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
+		[Fact]
+		public void EditingAGlobalMarkerKeepsItGlobal()
+		{
+			using (var host = new ChartHost())
+			{
+				AdPriceMarker marker = host.OnUi(() => host.Ad.AdPriceMarkers.AddUserMarker(101.0, "mine", 2));
+				host.OnUi(() => host.Ad.AdPriceMarkers.SetMarkerIsGlobal(marker, true));
+				var action = host.OnUi(() => (AdActions.PriceMarkers_UserMarker)host.Ad.AdActions.GetAction(typeof(AdActions.PriceMarkers_UserMarker)));
+				host.Chart.BeginInvoke((MethodInvoker)(() => action.ShowEditDialog(marker)));
+				Form form = host.OpenForm<AdUserMarkerForm>();
+				host.OnUi(() => Control<TextBox>(form, "textTextBox").Text = "edited");
+				host.Press(form, "okButton");
+				Assert.True(marker.IsGlobal);
+				Assert.Contains("edited", File.ReadAllText(AppDataFile("AdPriceMarkers_GlobalPriceMarkers")));
+				host.OnUi(() => host.Ad.AdPriceMarkers.SetMarkerIsGlobal(marker, false));
+			}
+		}
+
 		// ---------- 16 Alerts at volume ----------
 
 		[Fact]
@@ -196,6 +214,19 @@ namespace AuctionDashboard.Tests
 			{
 				var never = host.Run<AdActions.AutoScale_BarsNeverAutoScale>();
 				Until(() => host.Ad.AdProps.Chart.BarsAutoScaleMode == AdSettings.BarsAutoScaleMode.NeverAutoScale && never.Checked, "never auto scale");
+			}
+		}
+
+		[Fact]
+		public void CtrlWheelOnTheChartWidensTheBarSpace()
+		{
+			using (var host = new ChartHost())
+			{
+				Control panel = host.Chart.ChartControl.ChartPanel;
+				int space = host.OnUi(() => host.Chart.ChartControl.BarSpace);
+				host.WithModifiers(Keys.Control, () => typeof(Control).GetMethod("OnMouseWheel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+					.Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 10, 240) }));
+				Assert.True(host.OnUi(() => host.Chart.ChartControl.BarSpace) > space);
 			}
 		}
 

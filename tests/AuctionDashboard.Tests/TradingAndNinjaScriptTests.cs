@@ -198,26 +198,11 @@ namespace AuctionDashboard.Tests
 			throw new InvalidOperationException("no inside auction column at " + price);
 		}
 
-		/// <summary>A left click on the chart panel with the modifier keys held (Mono's X11 keyboard state).</summary>
+		/// <summary>A left click on the chart panel with the modifier keys held.</summary>
 		static void chartClick(ChartHost host, Point point, Keys modifiers)
 		{
-			host.OnUi(() =>
-			{
-				object keyboard = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-				byte[] keyStates = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
-				int[] virtualKeys = { 0x11, 0x10, 0x12 };
-				Keys[] keys = { Keys.Control, Keys.Shift, Keys.Alt };
-				for (int i = 0; i < 3; i++) keyStates[virtualKeys[i]] = (modifiers & keys[i]) != 0 ? (byte)0x80 : (byte)0;
-				try
-				{
-					typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
-						.Invoke(host.Chart.ChartControl.ChartPanel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0) });
-				}
-				finally
-				{
-					foreach (int virtualKey in virtualKeys) keyStates[virtualKey] = 0;
-				}
-			});
+			host.WithModifiers(modifiers, () => typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(host.Chart.ChartControl.ChartPanel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0) }));
 		}
 
 		/// <summary>What the right click the program sends with user32 does: the chart's context menu opens at the mouse. Returns whether it stayed open.</summary>

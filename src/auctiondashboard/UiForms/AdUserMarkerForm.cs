@@ -98,6 +98,7 @@ namespace Com.AuctionDashboard.UI.Forms
                 }
 
                 extendPriceZone.Checked = priceMarker.ExtendPriceZone;
+                isGlobal.Checked = priceMarker.IsGlobal;
             }
 
             addHandlers();

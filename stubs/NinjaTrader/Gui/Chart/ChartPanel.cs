@@ -22,6 +22,12 @@ namespace NinjaTrader.Gui.Chart
 			base.OnMouseDown(e);
 		}
 
+		/// <summary>As the Windows host: MouseWheel is raised with HandledMouseEventArgs (Mono raises plain MouseEventArgs).</summary>
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			base.OnMouseWheel(e as HandledMouseEventArgs ?? new HandledMouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta));
+		}
+
 		protected override void OnPaintBackground(PaintEventArgs e)
 		{
 		}

@@ -43,7 +43,7 @@ namespace Com.CalriNo.Util {
 					return;
 				}
 			}
-			control.BeginInvoke( invalidateInvoker, whenShouldInvalidate );
+			control.BeginInvoke( invalidateInvoker );
 		}
 		
 		private void onInvalidateInvoker() {
