@@ -155,6 +155,43 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
+		/// <summary>The sell and buy texts the current session's profile drew last, at its highest price (100.5), after the Volume menu's item.</summary>
+		static string[] SessionProfileTexts<T>(ChartHost host) where T : AdAction
+		{
+			host.Run<T>();
+			Paint(host);
+			object profile = host.OnUi(() => ((IEnumerable)Field(host.Ad.AdSessionProfiles, "profiles")).Cast<AbstractAdUiComponent>().Single(p => p.Visible));
+			MethodInfo text = profile.GetType().GetMethod("GetPriceText", BindingFlags.NonPublic | BindingFlags.Instance);
+			return host.OnUi(() => new[] { (string)text.Invoke(profile, new object[] { true }), (string)text.Invoke(profile, new object[] { false }) });
+		}
+
+		[Fact]
+		public void MarketDeltaShowsTheAuctionDeltaOnTheSideOfItsSign()
+		{
+			using (var host = new ChartHost())
+			{
+				DateTime t = ChartHost.Tuesday.AddHours(10).AddSeconds(5);
+				host.Play(new List<EventArgs>
+				{
+					new MarketDataEventArgs(MarketDataType.Last, t, 100.25, 2), new MarketDataEventArgs(MarketDataType.Ask, t, 100.75, 10),
+					new MarketDataEventArgs(MarketDataType.Bid, t, 100.5, 10), new MarketDataEventArgs(MarketDataType.Last, t.AddSeconds(1), 100.5, 4),
+				});
+				// 100.5: 4 sold, 1 bought; 100.25: 2 sold. The auction delta at 100.5 is its buys less the sells a tick below.
+				Assert.Equal(new[] { "-1", null }, SessionProfileTexts<A.SessionProfiles_VolumeDisplay_MarketDelta>(host));
+			}
+		}
+
+		[Fact]
+		public void AbsorptionShowsTheAbsorbedOffersOnTheBuySide()
+		{
+			using (var host = new ChartHost())
+			{
+				// 12 bought at 100.5, where 9 were left offered: 3 absorbed.
+				host.Play(new List<EventArgs> { new MarketDataEventArgs(MarketDataType.Last, ChartHost.Tuesday.AddHours(10).AddSeconds(5), 100.5, 12) });
+				Assert.Equal(new[] { null, "3" }, SessionProfileTexts<A.SessionProfiles_VolumeDisplay_Absorption>(host));
+			}
+		}
+
 		[Fact]
 		public void TheApvsFormShowsTheChosenSessionAveragesInTheApvsBox()
 		{

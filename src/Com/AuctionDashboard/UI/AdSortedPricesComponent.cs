@@ -244,11 +244,42 @@ namespace Com.AuctionDashboard.UI
       }
     }
 
-    // Volume text at the price: the total, or the sell (bid) or buy (ask) volume; null when there is none.
+    // Text at the price for the VolumeDisplay mode: the total, or the sell (bid) or buy (ask) side; null when there is none.
     protected string GetPriceText(bool asSell)
     {
-      long volume = (long)(IsDrawingTotal ? TotalVolume : asSell ? DownVolume : UpVolume);
+      TPrice priceData = PriceData;
+      long up = (long)UpVolume, down = (long)DownVolume, total = (long)TotalVolume;
+      switch (VolumeDisplay)
+      {
+        case AdSettings.VolumeDisplayMode.Delta:
+          // Auction deltas pair the buys at the price with the sells a tick below, as the delta strength markers do.
+          TPrice sells = UseAuctionDeltas ? SortedPrices.PriorTick(priceData.Price) : priceData;
+          return getDeltaText(up - (sells == null ? 0 : sells.Volume(TickType.Down, Filtered)), asSell);
+        case AdSettings.VolumeDisplayMode.TrueAuctionDelta:
+          return getDeltaText(TrueAuctionDelta, asSell);
+        case AdSettings.VolumeDisplayMode.AbsorptionDelta:
+          return getDeltaText(AbsorbedBids - AbsorbedOffers, asSell);
+        case AdSettings.VolumeDisplayMode.Absorption:
+          up = AbsorbedOffers; down = AbsorbedBids; total = up + down;
+          break;
+        case AdSettings.VolumeDisplayMode.MaxTradeSize:
+          up = priceData.MaxTickSize(TickType.Up); down = priceData.MaxTickSize(TickType.Down); total = priceData.MaxTickSize(TickType.Total);
+          break;
+        case AdSettings.VolumeDisplayMode.AverageTradeSize:
+          priceData.GetAverageTickSize(out up, out down); total = (up + down) / 2;
+          break;
+        case AdSettings.VolumeDisplayMode.WeightedAverageTradeSize:
+          priceData.GetWeightedAverageTickSize(out up, out down); total = (up + down) / 2;
+          break;
+      }
+      long volume = IsDrawingTotal ? total : asSell ? down : up;
       return volume != 0 ? AdPlots.FormatNoMinus(volume, false) : null;
+    }
+
+    // A delta has one value a price: it is drawn on the side of its sign, as DrawDelta aligns a delta, or as the total.
+    private string getDeltaText(long delta, bool asSell)
+    {
+      return delta != 0 && (IsDrawingTotal || asSell == delta < 0) ? AdPlots.FormatPlusMinus(delta, false) : null;
     }
 
     protected void DrawPriceText(bool asSell)
