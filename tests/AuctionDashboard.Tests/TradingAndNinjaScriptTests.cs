@@ -388,6 +388,24 @@ namespace AuctionDashboard.Tests
 				uiThread.Join(10000);
 			}
 		}
+
+		[Fact]
+		public void AStrategyDerivedFromAdStrategyOnAChartStartsItsDashboardOnTheChartsUiThreadAndTheChartDrawsIt()
+		{
+			using (var host = new ChartHost())
+			{
+				host.Replay.Remove(host.Ad);
+				var strategy = new UserStrategy();
+				host.Replay.Add(strategy);
+				Assert.Same(host.OnUi(() => Thread.CurrentThread), strategy.Ad.AdMainThread);
+				Assert.Equal(1000, strategy.Ad.ZOrder); // put above the bars, as the chart's own dashboard puts itself
+
+				host.Replay.Play(ChartHost.Events(ChartHost.Tuesday, 11));
+				Assert.Equal(6, strategy.LastBarVolume);
+				host.OnUi(() => host.Chart.ChartControl.ChartPanel.Refresh());
+				Assert.False(host.OnUi(() => strategy.Ad.AdAuctionVisualizer.Bounds.IsEmpty), "the chart plots the dashboard");
+			}
+		}
 		#endregion NinjaScript
 
 		#region Helpers

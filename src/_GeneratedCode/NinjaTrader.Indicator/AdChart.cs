@@ -299,7 +299,7 @@ namespace Com.AuctionDashboard.UI
       #region Categorize Indicators by ZOrder
       SortedList<int, NinjaTrader.Indicator.IndicatorBase> indicatorsBeforeBarsAutoScale = new SortedList<int, NinjaTrader.Indicator.IndicatorBase>(DuplicateComparer.Ascending<int>());
       SortedList<int, NinjaTrader.Indicator.IndicatorBase> indicatorsAfterBarsAutoScale = new SortedList<int, NinjaTrader.Indicator.IndicatorBase>(DuplicateComparer.Ascending<int>());
-      NinjaTrader.Indicator.AuctionDashboard ad = null;
+      NinjaTrader.Indicator.AuctionDashboard ad = Ad;
       StringBuilder sb = new StringBuilder("AdChart.initializeZOrders(): ChartControl.Indicators=[");
       foreach (NinjaTrader.Indicator.IndicatorBase indicator in AdChartControl.Indicators)
       {

@@ -1,6 +1,6 @@
 // Stand-in for NinjaTrader 7 (the host is not available here): the host's market replay. It reads a market data file,
-// builds the chart's Bars from the historical part and plays the rest in real time into the chart's indicators (or, without
-// a chart, into indicators and strategies given to it).
+// builds the chart's Bars from the historical part and plays the rest in real time into the indicators and strategies given
+// to it (put on the chart if there is one).
 //
 // File: one event per line, "yyyyMMddHHmmssfff;Type;price;volume[;position;operation]"; empty lines and lines starting with '#'
 // are skipped. Type: Last, Ask, Bid, DailyVolume (Level I) or DepthAsk, DepthBid (Level II, with position = row of the book
@@ -132,13 +132,19 @@ namespace NinjaTrader.Data
 			runHistorical(indicator);
 		}
 
-		/// <summary>Starts the strategy (with the chart's ChartControl, not painted) and runs it over the historical bars.</summary>
+		/// <summary>Starts the strategy (on the chart if there is one, which paints the indicators it adds) and runs it over the historical bars.</summary>
 		public void Add(StrategyBase strategy)
 		{
-			strategy.Bars = Bars;
-			strategy.ChartControl = chartControl;
-			strategy.HostInitialize();
-			strategy.HostStartUp();
+			if (chartControl != null)
+			{
+				chartControl.AddStrategy(strategy);
+			}
+			else
+			{
+				strategy.Bars = Bars;
+				strategy.HostInitialize();
+				strategy.HostStartUp();
+			}
 			runHistorical(strategy);
 		}
 
@@ -269,16 +275,24 @@ namespace NinjaTrader.Data
 			}
 		}
 
-		/// <summary>Removes the indicator from the chart, or terminates it without chart.</summary>
+		/// <summary>Removes the indicator or strategy from the chart, or terminates it without chart.</summary>
 		public void Remove(NinjaScriptBase ninjaScript)
 		{
 			lock (ninjaScripts) ninjaScripts.Remove(ninjaScript);
 			IndicatorBase indicator = ninjaScript as IndicatorBase;
+			StrategyBase strategy = ninjaScript as StrategyBase;
 			if (chartControl != null && indicator != null)
 			{
 				if (!chartControl.IsDisposed)
 				{
 					chartControl.Invoke((MethodInvoker)(() => chartControl.Remove(indicator)));
+				}
+			}
+			else if (chartControl != null && strategy != null)
+			{
+				if (!chartControl.IsDisposed)
+				{
+					chartControl.Invoke((MethodInvoker)(() => chartControl.Remove(strategy)));
 				}
 			}
 			else

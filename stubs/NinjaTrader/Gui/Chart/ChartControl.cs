@@ -1,7 +1,8 @@
 // Stand-in for NinjaTrader 7 (the host is not available here): the chart of a chart window. It paints one Bars as candles
-// on its ChartPanel, with price and time axes, and every indicator's Plot (ZOrder < 0 under the bars, else above). Bars are
-// laid out from the right: the last bar painted sits BarMarginRight (plus half its width) left of the canvas's right edge,
-// each earlier bar BarSpace further left. The y range comes from the bars and indicators (Auto) or FixedPanelMin/MaxRight.
+// on its ChartPanel, with price and time axes, and the Plot of every indicator, its own and those its strategies add
+// (ZOrder < 0 under the bars, else above). Bars are laid out from the right: the last bar painted sits BarMarginRight (plus
+// half its width) left of the canvas's right edge, each earlier bar BarSpace further left. The y range comes from the bars
+// and indicators (Auto) or FixedPanelMin/MaxRight.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -12,6 +13,8 @@ using System.Windows.Forms;
 using NinjaTrader.Cbi;
 using NinjaTrader.Data;
 using NinjaTrader.Indicator;
+using NinjaTrader.NinjaScript;
+using NinjaTrader.Strategy;
 
 namespace NinjaTrader.Gui.Chart
 {
@@ -31,6 +34,7 @@ namespace NinjaTrader.Gui.Chart
 		{
 			Bars = bars;
 			Indicators = new IndicatorCollection();
+			Strategies = new List<StrategyBase>();
 			BackColor = Color.White;
 			AxisColor = Color.Black;
 			HorizontalGridLines = true;
@@ -75,6 +79,8 @@ namespace NinjaTrader.Gui.Chart
 		internal Bars Bars { get; private set; }
 		/// <summary>Indicators on the chart, in the order added.</summary>
 		public IndicatorCollection Indicators { get; private set; }
+		/// <summary>Strategies on the chart, in the order added; the indicators they add are painted with the chart's.</summary>
+		internal List<StrategyBase> Strategies { get; private set; }
 		public ChartPanel ChartPanel { get; private set; }
 
 		#region Settings
@@ -108,15 +114,33 @@ namespace NinjaTrader.Gui.Chart
 			{
 				Indicators.Add(indicator);
 			}
+			startUp(indicator);
+		}
+
+		/// <summary>Puts the strategy on the chart: Initialize, then OnStartUp (the indicators it adds first) on the chart's UI thread.</summary>
+		internal void AddStrategy(StrategyBase strategy)
+		{
+			strategy.ChartControl = this;
+			strategy.Bars = Bars;
+			strategy.HostInitialize();
+			lock (Indicators)
+			{
+				Strategies.Add(strategy);
+			}
+			startUp(strategy);
+		}
+
+		void startUp(NinjaScriptBase ninjaScript)
+		{
 			if (InvokeRequired)
 			{
-				Invoke((MethodInvoker)indicator.HostStartUp);
+				Invoke((MethodInvoker)ninjaScript.HostStartUp);
 			}
 			else
 			{
 				// the chart's window gets its handle on this thread, so that OnStartUp can Invoke on it
 				IntPtr handle = (FindForm() ?? (Control)this).Handle;
-				indicator.HostStartUp();
+				ninjaScript.HostStartUp();
 			}
 			ChartPanel.Invalidate();
 		}
@@ -131,28 +155,46 @@ namespace NinjaTrader.Gui.Chart
 			ChartPanel.Invalidate();
 		}
 
+		/// <summary>Takes the strategy off the chart: it terminates with its indicators.</summary>
+		internal void Remove(StrategyBase strategy)
+		{
+			strategy.HostTerminate();
+			lock (Indicators)
+			{
+				Strategies.Remove(strategy);
+			}
+			ChartPanel.Invalidate();
+		}
+
 		IndicatorBase[] indicatorsByZOrder()
 		{
 			lock (Indicators)
 			{
-				return Indicators.OrderBy(indicator => indicator.ZOrder).ToArray();
+				return Indicators.Concat(Strategies.SelectMany(strategy => strategy.Indicators)).OrderBy(indicator => indicator.ZOrder).ToArray();
 			}
 		}
 
-		/// <summary>Closing the chart terminates its indicators.</summary>
+		/// <summary>Closing the chart terminates its indicators and strategies.</summary>
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
 			{
 				IndicatorBase[] indicators;
+				StrategyBase[] strategies;
 				lock (Indicators)
 				{
 					indicators = Indicators.ToArray();
 					Indicators.Clear();
+					strategies = Strategies.ToArray();
+					Strategies.Clear();
 				}
 				foreach (IndicatorBase indicator in indicators)
 				{
 					indicator.HostTerminate();
+				}
+				foreach (StrategyBase strategy in strategies)
+				{
+					strategy.HostTerminate();
 				}
 			}
 			base.Dispose(disposing);
