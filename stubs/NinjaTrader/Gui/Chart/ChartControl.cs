@@ -142,7 +142,7 @@ namespace NinjaTrader.Gui.Chart
 				IntPtr handle = (FindForm() ?? (Control)this).Handle;
 				ninjaScript.HostStartUp();
 			}
-			ChartPanel.Invalidate();
+			BeginInvoke((MethodInvoker)(() => ChartPanel.Invalidate()));	// on the UI thread: Mono's X11 driver is not thread-safe
 		}
 
 		public void Remove(IndicatorBase indicator)
