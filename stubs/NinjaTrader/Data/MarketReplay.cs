@@ -275,24 +275,16 @@ namespace NinjaTrader.Data
 			}
 		}
 
-		/// <summary>Removes the indicator or strategy from the chart, or terminates it without chart.</summary>
+		/// <summary>Removes the indicator from the chart, or terminates it without chart.</summary>
 		public void Remove(NinjaScriptBase ninjaScript)
 		{
 			lock (ninjaScripts) ninjaScripts.Remove(ninjaScript);
 			IndicatorBase indicator = ninjaScript as IndicatorBase;
-			StrategyBase strategy = ninjaScript as StrategyBase;
 			if (chartControl != null && indicator != null)
 			{
 				if (!chartControl.IsDisposed)
 				{
 					chartControl.Invoke((MethodInvoker)(() => chartControl.Remove(indicator)));
-				}
-			}
-			else if (chartControl != null && strategy != null)
-			{
-				if (!chartControl.IsDisposed)
-				{
-					chartControl.Invoke((MethodInvoker)(() => chartControl.Remove(strategy)));
 				}
 			}
 			else

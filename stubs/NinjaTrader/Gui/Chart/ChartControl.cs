@@ -155,17 +155,6 @@ namespace NinjaTrader.Gui.Chart
 			ChartPanel.Invalidate();
 		}
 
-		/// <summary>Takes the strategy off the chart: it terminates with its indicators.</summary>
-		internal void Remove(StrategyBase strategy)
-		{
-			strategy.HostTerminate();
-			lock (Indicators)
-			{
-				Strategies.Remove(strategy);
-			}
-			ChartPanel.Invalidate();
-		}
-
 		IndicatorBase[] indicatorsByZOrder()
 		{
 			lock (Indicators)
