@@ -197,6 +197,7 @@ namespace AuctionDashboard.Tests
 		{
 			using (var host = new ChartHost())
 			{
+				host.OnUi(() => host.Ad.AdProps.SessionProfiles.PriorSessions = 1);
 				host.Run<A.SessionProfiles_ShowPriorSessionsDialog>();
 				Form dialog = host.OpenForm<AdNumericUpDownDialog>();
 				host.OnUi(() => dialog.Controls.Find("inputNumericUpDown", true).Single().Controls.OfType<TextBox>().Single().Text = "2");

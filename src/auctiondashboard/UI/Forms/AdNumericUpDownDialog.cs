@@ -54,6 +54,10 @@ namespace Com.AuctionDashboard.UI.Forms {
         }
 
         private void AdNumericUpDownDialog_FormClosing(object sender, FormClosingEventArgs e) {
+            decimal typed;  // Mono may not yet have taken a single keystroke typed over the initial value
+            if (decimal.TryParse(inputNumericUpDown.Text, out typed)) {
+                inputNumericUpDown.Value = Math.Max(inputNumericUpDown.Minimum, Math.Min(inputNumericUpDown.Maximum, typed));
+            }
             AdNumericUpDownValue = inputNumericUpDown.Value;
         }
 
