@@ -423,6 +423,9 @@ namespace Com.AuctionDashboard.UI.Forms
 				AdProps.Av.IaRange = (int) this.iaFixedRange.Tag;
 			}
 			this.iaFixedRange.Value = (decimal) AdProps.Av.IaRange;
+			AdProps.Av.IaRangeUnlimited = (bool) this.iaUnlimitedRange.Tag;
+			this.iaUnlimitedRange.Checked = AdProps.Av.IaRangeUnlimited;
+			this.iaFixedRangeRadio.Checked = !AdProps.Av.IaRangeUnlimited;
 			
 			if(this.iaInsideVolumesWidth.Tag == null)
 			{
@@ -669,6 +672,11 @@ namespace Com.AuctionDashboard.UI.Forms
 				AdProps.Av.IaAutoResetTimeoutMsecs = (long) this.iaActivityTimeout.Tag;
 			}
 			this.iaActivityTimeout.Value = (decimal) (AdProps.Av.IaAutoResetTimeoutMsecs / 1000.0);
+			AdProps.Av.IaUseAutoReset = (bool) this.iaUseActivityReset.Tag;
+			this.iaUseActivityReset.Checked = AdProps.Av.IaUseAutoReset;
+			AdProps.Av.IaAutoResetPolicy = (int) this.iaResetPolicy1.Tag;
+			this.iaResetPolicy1.Checked = AdProps.Av.IaAutoResetPolicy == 1;
+			this.iaResetPolicy2.Checked = AdProps.Av.IaAutoResetPolicy == 2;
 			
 			if(this.iaTimeoutOnlyAfterConsumedOrPulled.Tag == null)
 			{
@@ -821,7 +829,8 @@ namespace Com.AuctionDashboard.UI.Forms
 		private void iaDeltasChooseFastFeedback_Click(object sender, EventArgs e)
 		{
 			this.iaDeltasNoAcceptance.Checked = true;
-			this.iaUseActivityReset.Checked = true;
+			AdProps.Av.IaUseAutoReset = true;
+			updateIaUseActivityReset();
 			this.iaResetPolicy2.Checked = true;
 			this.iaTimeoutOnlyAfterConsumedOrPulled.Checked = true;
 			this.iaDimStalePrices.Checked = true;
@@ -830,7 +839,8 @@ namespace Com.AuctionDashboard.UI.Forms
 		private void iaDeltasChooseFastStrict_Click(object sender, EventArgs e)
 		{
 			this.iaDeltasUseAcceptance.Checked = true;
-			this.iaUseActivityReset.Checked = true;
+			AdProps.Av.IaUseAutoReset = true;
+			updateIaUseActivityReset();
 			this.iaResetPolicy2.Checked = true;
 			this.iaTimeoutOnlyAfterConsumedOrPulled.Checked = true;
 			this.iaDimStalePrices.Checked = true;
@@ -839,7 +849,8 @@ namespace Com.AuctionDashboard.UI.Forms
 		private void iaDeltasChooseSlowFeedback_Click(object sender, EventArgs e)
 		{
 			this.iaDeltasNoAcceptance.Checked = true;
-			this.iaUseActivityReset.Checked = true;
+			AdProps.Av.IaUseAutoReset = true;
+			updateIaUseActivityReset();
 			this.iaResetPolicy1.Checked = true;
 			this.iaTimeoutOnlyAfterConsumedOrPulled.Checked = true;
 			this.iaDimStalePrices.Checked = true;
@@ -848,7 +859,8 @@ namespace Com.AuctionDashboard.UI.Forms
 		private void iaDeltasChooseSlowStrict_Click(object sender, EventArgs e)
 		{
 			this.iaDeltasUseAcceptance.Checked = true;
-			this.iaUseActivityReset.Checked = true;
+			AdProps.Av.IaUseAutoReset = true;
+			updateIaUseActivityReset();
 			this.iaResetPolicy1.Checked = true;
 			this.iaTimeoutOnlyAfterConsumedOrPulled.Checked = true;
 			this.iaDimStalePrices.Checked = true;
