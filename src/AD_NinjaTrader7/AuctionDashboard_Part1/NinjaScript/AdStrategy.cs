@@ -19,6 +19,7 @@ namespace Com.AuctionDashboard.NinjaScript
         
         private object ThreadLock = new object();
         private byte lifetime;
+        private bool adStartFailed; // AdInitialize or AdOnStartUp threw.
 
         // AdNinjaScriptInterface exchange with the Ninjascript indicator.
         private AdNinjaScriptInterface AdNsi { get { return AdIndicatorInstance.AdNinjaScriptInterface; } }
@@ -32,7 +33,7 @@ namespace Com.AuctionDashboard.NinjaScript
         /// Returns whether the strategy is active: the strategy instance has been created,
         /// the strategy hasn't terminated and the indicator component is initialized.
         /// </summary>
-        protected bool AdIsAlive { get { lock (ThreadLock) { return (lifetime < 7 && AdIndicatorInstance != null && AdIndicatorInstance.AdIsInitialized); } } }
+        protected bool AdIsAlive { get { lock (ThreadLock) { return (lifetime < 7 && !adStartFailed && AdIndicatorInstance != null && AdIndicatorInstance.AdIsInitialized); } } }
         protected AdSettings AdSettings { get { return AdNsi.AdSettings; } }
         protected IAdBars AdBars { get { return AdNsi.AdBars; } }
         protected IAdSessionProfiles AdSessionProfiles { get { return AdNsi.AdSessionProfiles; } }
@@ -104,6 +105,7 @@ namespace Com.AuctionDashboard.NinjaScript
             }
             catch (Exception ex)
             {
+                lock (ThreadLock) { adStartFailed = true; } // Initialize failed.
                 handleExceptionAsync("AdInitialize", ex, null);
             }
         }
@@ -137,7 +139,7 @@ namespace Com.AuctionDashboard.NinjaScript
             }
             catch (Exception ex)
             {
-                AdNinjaScriptInterface adNsi; lock (ThreadLock) { adNsi = AdNsi; }
+                AdNinjaScriptInterface adNsi; lock (ThreadLock) { adNsi = AdNsi; adStartFailed = true; } // AdOnStartUp failed.
                 if (adNsi != null) { adNsi.RemoveAdStrategy(this); }
 
                 handleExceptionAsync("AdOnStartUp", ex, null);
@@ -194,7 +196,7 @@ namespace Com.AuctionDashboard.NinjaScript
 
         protected sealed override void OnBarUpdate()
         {
-            lock (ThreadLock) { if (lifetime > 6) { return; } }
+            lock (ThreadLock) { if (lifetime > 6 || adStartFailed) { return; } }
             if (Historical)
             {
                 if (!AdInvokeAdOnBarUpdateWhileHistorical) { return; }
