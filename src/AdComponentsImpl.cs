@@ -62,7 +62,7 @@ namespace Com.AuctionDashboard.NinjaScript
 
         // Returns true if the price is at an absorption level.
         public bool IsTrappedBuy { get { lock (MarketDataTreeLock) return Ad.AdMarketData.AskBidDeltaTrappedStrategy.CheckPriceDataAbsorptionLevel(Data, true, Data.Parent == null ? 0.0 : SessionAverageCache.GetRawApvAtBar(Data.Parent)); } }
-        public bool IsTrappedSell { get { lock (MarketDataTreeLock) return Ad.AdMarketData.AskBidDeltaTrappedStrategy.CheckPriceDataAbsorptionLevel(Data, true, Data.Parent == null ? 0.0 : SessionAverageCache.GetRawApvAtBar(Data.Parent)); } }
+        public bool IsTrappedSell { get { lock (MarketDataTreeLock) return Ad.AdMarketData.AskBidDeltaTrappedStrategy.CheckPriceDataAbsorptionLevel(Data, false, Data.Parent == null ? 0.0 : SessionAverageCache.GetRawApvAtBar(Data.Parent)); } }
 
         #endregion
 
@@ -166,14 +166,14 @@ namespace Com.AuctionDashboard.NinjaScript
                 {
                     var trapsList = new List<IAdPrice>(Data.Prices.Count);
                     foreach (PriceData priceData in Data.Prices)
-                        if (Ad.AdMarketData.AskBidDeltaTrappedStrategy.CheckPriceDataAbsorptionLevel(priceData, true, SessionAverageCache.GetRawApvAtBar(Data)))
+                        if (Ad.AdMarketData.AskBidDeltaTrappedStrategy.CheckPriceDataAbsorptionLevel(priceData, false, SessionAverageCache.GetRawApvAtBar(Data)))
                             trapsList.Add(new PriceDataImpl(Ad, priceData));
                     return trapsList;
                 }
             }
         }
 
-        public IAdSessionProfile ParentSessionProfile { get { lock (MarketDataTreeLock) return new AdSessionProfile(Ad, Data.Parent.SessionBar); } }
+        public IAdSessionProfile ParentSessionProfile { get { lock (MarketDataTreeLock) return Data.Parent == null ? null : new AdSessionProfile(Ad, Data.Parent.SessionBar); } }
         public bool TryGetValueArea(out IAdPrice vaHigh, out IAdPrice vaLow)
         {
             lock (MarketDataTreeLock)
