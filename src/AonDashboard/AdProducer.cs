@@ -134,7 +134,7 @@ namespace Com.AuctionDashboard.NinjaScript
 				}
 				else
 				{
-					if (Array.BinarySearch(zAdDataSeries, adDataSeries) < 0)
+					if (Array.IndexOf(zAdDataSeries, adDataSeries) < 0)
 					{
 						var newSeries = new AdDataSeries[zAdDataSeries.Length + 1];
 						Array.Copy(zAdDataSeries, newSeries, zAdDataSeries.Length);
