@@ -157,13 +157,14 @@ namespace Com.AuctionDashboard.NinjaScript
             foreach (KeyValuePair<IAdConsumer, AdProducer> iAdConsumer_AdProducer in iAdConsumers)
             {
                 AuctionDashboard ad_;
+                AuctionDashboard adFor = ad;
 
                 if (!ad.EqualsInput(iAdConsumer_AdProducer.Key.Input))
                 {
                     if (!tryFindAuctionDashboardFor(iAdConsumer_AdProducer.Key, out ad_))
                         continue;
                     else
-                        ad = ad_;
+                        adFor = ad_;
                 }
 
                 IAdConsumer iAdConsumer = iAdConsumer_AdProducer.Key;
@@ -181,9 +182,9 @@ namespace Com.AuctionDashboard.NinjaScript
                 {
                     // If the indicator was loaded in a template, the AuctionDashboard will not catch it's OnTermination so dispose will not be called
                     // so move the AdDispose code to the AD indicator so that it gets called there
-                    ad.AdDisposeOnTermination(new DisposableInvoker(() => disposeFor(iAdConsumer)), true);
+                    adFor.AdDisposeOnTermination(new DisposableInvoker(() => disposeFor(iAdConsumer)), true);
 
-                    iAdConsumer_AdProducer.Value.Initialize(ad, addAdDataSerieses);
+                    iAdConsumer_AdProducer.Value.Initialize(adFor, addAdDataSerieses);
                 }
             }
         }
