@@ -243,9 +243,9 @@ namespace Com.AuctionDashboard.UI.Forms
 
         private void paletteList_ItemActivate(object sender, EventArgs e)
         {
-            removeHandlers();
-
             if (paletteList.SelectedItems.Count <= 0) return;
+
+            removeHandlers();
             ColorPropertyValue propertyValue = (ColorPropertyValue)paletteList.SelectedItems[0].Tag;
             colorDialog.Tag = propertyValue;
             colorDialog.Color = propertyValue.GetColorValue();
@@ -439,6 +439,7 @@ namespace Com.AuctionDashboard.UI.Forms
                     {
                         editPalette = preset.ColorPalette.Clone();
                         editPropertySet = editPalette.GetPropertySet();
+                        populatePalette();
                         selectedPreset = preset;
                         restorePresetCombo.SelectedItem = selectedPreset;
                         break;
