@@ -107,6 +107,7 @@ namespace Com.CalriNo.Util
                             if (invokeActions.Count > 0)
                             {
                                 handlingAction = invokeActions.Dequeue();
+                                handlingEventsCount = 0;
                             }
                             else
                             {
@@ -405,7 +406,7 @@ namespace Com.CalriNo.Util
             }
             lock (lockedAction.Gate)
             {
-                if (lockedAction.WasInvoked) return true;
+                if (lockedAction.WasInvoked || lockedAction.Released) return lockedAction.WasInvoked;
                 Monitor.Wait(lockedAction.Gate);
                 return lockedAction.WasInvoked;
             }
@@ -544,6 +545,7 @@ namespace Com.CalriNo.Util
                         invokeActionList[i++] = invokeAction.Action;
                         lock (invokeAction.Gate)
                         {
+                            invokeAction.Released = true;
                             Monitor.Pulse(invokeAction.Gate);
                         }
                     }
@@ -562,6 +564,7 @@ namespace Com.CalriNo.Util
             internal Action Action;
             internal BeginInvokeCallback BeginInvokeCallback;
             internal bool WasInvoked;
+            internal bool Released;
 
             internal LockedAction(EventPump<TEvent> eventPump, Action action, BeginInvokeCallback beginInvokeCallback, string invokingThreadName)
             {
@@ -590,6 +593,7 @@ namespace Com.CalriNo.Util
                     lock (Gate)
                     {
                         WasInvoked = wasInvoked;
+                        Released = true;
                         Monitor.Pulse(Gate);
                     }
                 }
