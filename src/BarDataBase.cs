@@ -410,7 +410,7 @@ namespace Com.CalriNo.TickUpDownVolume {
                 if (this.OpenPrice == null || price.FirstTick.Time.CompareTo(this.OpenPrice.FirstTick.Time) < 0) {
                     this.OpenPrice = price;
                 }
-                if (this.closePrice == null || price.FirstTick.Time.CompareTo(this.closePrice.FirstTick.Time) > 0) {
+                if (this.closePrice == null || price.LastTick.Time.CompareTo(this.closePrice.LastTick.Time) > 0) {
                     this.closePrice = price;
                 }
             }
@@ -595,7 +595,7 @@ namespace Com.CalriNo.TickUpDownVolume {
                 if (newData.OpenPrice == null || price.FirstTick.Time.CompareTo(newData.OpenPrice.FirstTick.Time) < 0) {
                     newData.OpenPrice = price;
                 }
-                if (newData.closePrice == null || price.FirstTick.Time.CompareTo(newData.closePrice.FirstTick.Time) > 0) {
+                if (newData.closePrice == null || price.LastTick.Time.CompareTo(newData.closePrice.LastTick.Time) > 0) {
                     newData.closePrice = price;
                 }
             }
@@ -626,7 +626,7 @@ namespace Com.CalriNo.TickUpDownVolume {
                 if (newData.OpenPrice == null || price.FirstTick.Time.CompareTo(newData.OpenPrice.FirstTick.Time) < 0) {
                     newData.OpenPrice = price;
                 }
-                if (newData.closePrice == null || price.FirstTick.Time.CompareTo(newData.closePrice.FirstTick.Time) > 0) {
+                if (newData.closePrice == null || price.LastTick.Time.CompareTo(newData.closePrice.LastTick.Time) > 0) {
                     newData.closePrice = price;
                 }
             }
@@ -719,6 +719,10 @@ namespace Com.CalriNo.TickUpDownVolume {
         }
 
         internal double GetVwap(AbsorbedVolumePolicy absorbedVolumePolicy) {
+            if (absorbedVolumePolicy != this.AbsorbedVolumePolicy) {
+                return BarDataBase<TBar, TPrice>.GetVwap<BarDataBase<TBar, TPrice>, TPrice>(this,
+                        absorbedVolumePolicy);
+            }
             if (this.vwapCached == -1.0) {
                 this.vwapCached = BarDataBase<TBar, TPrice>.GetVwap<BarDataBase<TBar, TPrice>, TPrice>(this,
                         absorbedVolumePolicy);
@@ -812,7 +816,7 @@ namespace Com.CalriNo.TickUpDownVolume {
             TPrice oldHighest = this.Highest;
             TPrice oldLowest = this.Lowest;
             base.Clear(tickType);
-            foreach (TPrice price in this.prices) {
+            foreach (TPrice price in new List<TPrice>(this.prices.Values)) {
                 price.Clear(tickType);
                 if (price.RawVolume(TickType.Total) == 0L) {
                     this.prices.Remove(price);
@@ -826,7 +830,7 @@ namespace Com.CalriNo.TickUpDownVolume {
                 if (this.OpenPrice == null || price.FirstTick.Time.CompareTo(this.OpenPrice.FirstTick.Time) < 0) {
                     this.OpenPrice = price;
                 }
-                if (this.closePrice == null || price.FirstTick.Time.CompareTo(this.closePrice.FirstTick.Time) > 0) {
+                if (this.closePrice == null || price.LastTick.Time.CompareTo(this.closePrice.LastTick.Time) > 0) {
                     this.closePrice = price;
                 }
             }
