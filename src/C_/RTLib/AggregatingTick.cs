@@ -78,7 +78,7 @@ namespace Com.CalriNo.MarketData {
 		}
 
 		internal void BeginEndUpdate(bool begin) {
-			if(beginEndUpdate == 2) {
+			if(beginEndUpdate == 2 && priorAggregatingVolumeOuter != -1L) {
 				// we are about to set it to "not updating", and we were updating.  Send notifications 
 				doOnAggregatingVolumeOuterChanged(priorAggregatingVolumeOuter);
 			}
