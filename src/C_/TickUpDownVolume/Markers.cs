@@ -188,12 +188,12 @@ namespace Com.CalriNo.TickUpDownVolume
 
         public static bool operator ==(PriceMarkers m1, PriceMarkers m2)
         {
-            return (m1.flags == m2.flags);
+            return ReferenceEquals(m1, m2) || (!ReferenceEquals(m1, null) && !ReferenceEquals(m2, null) && m1.flags == m2.flags);
         }
 
         public static bool operator !=(PriceMarkers m1, PriceMarkers m2)
         {
-            return (m1.flags != m2.flags);
+            return !(m1 == m2);
         }
 
         public override string ToString()
@@ -372,12 +372,12 @@ namespace Com.CalriNo.TickUpDownVolume
 
         public static bool operator ==(BarMarkers m1, BarMarkers m2)
         {
-            return (m1.flags == m2.flags);
+            return ReferenceEquals(m1, m2) || (!ReferenceEquals(m1, null) && !ReferenceEquals(m2, null) && m1.flags == m2.flags);
         }
 
         public static bool operator !=(BarMarkers m1, BarMarkers m2)
         {
-            return (m1.flags != m2.flags);
+            return !(m1 == m2);
         }
 
         public override string ToString()
