@@ -131,9 +131,9 @@ namespace Com.CalriNo.MarketData {
             if (sessionLength == SessionLength.Week) {
                 jump = -7; // days
             } else if (sessionLength == SessionLength.Month) {
-                jump = -31; // days
+                jump = -1; // days
             } else if (sessionLength == SessionLength.Quarter) {
-                jump = -93; // days
+                jump = -1; // days
             } else {
                 jump = -365; // days
             }
