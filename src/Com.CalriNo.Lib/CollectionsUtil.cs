@@ -345,14 +345,22 @@ namespace Com.CalriNo.Util {
 
 		private class ToIEnumerableImpl<T> : IEnumerable<T> {
 			private IEnumerator<T> ienum;
+			private List<T> items;
 			internal ToIEnumerableImpl(IEnumerator<T> ienum) {
 				this.ienum = ienum;
 			}
 			public IEnumerator<T> GetEnumerator() {
-				return ienum;
+				if (items == null) {
+					List<T> list = new List<T>();
+					using (ienum) {
+						while (ienum.MoveNext()) { list.Add(ienum.Current); }
+					}
+					items = list;
+				}
+				return items.GetEnumerator();
 			}
 			IEnumerator IEnumerable.GetEnumerator() {
-				return ienum;
+				return GetEnumerator();
 			}
 		}
 
