@@ -462,7 +462,8 @@ namespace Com.CalriNo.Util {
 					try	//ensure the actionIsRunning flag is cleared even if exceptions occur
 					{
 						if (parent.CheckInvokeEventMerger()) {
-							eventAction();
+							Action action = EventAction;
+							if (action != null) { action(); }
 						}
 					} finally {
 						lock (ThreadLock)	//ensure the dispose call succeeds
