@@ -60,7 +60,7 @@ namespace Com.AuctionDashboard.UI
 			if (prunedDelta < Ad.TickSize * 3.5) return;
 
 			var y = AdChartControl.GetYByValue(AdBars, LastBarOfSession.ClosePrice.Price) - Args.PixPerTickHalf;
-			var height = (float)(prunedDelta - Ad.TickSize - Ad.TickSize) * Args.PixPerTick;
+			var height = (float)((prunedDelta - Ad.TickSize - Ad.TickSize) / Ad.TickSize) * Args.PixPerTick;
 
 			if (CurrentTaDelta.RawCumTaDelta > 0)
 			{
