@@ -339,8 +339,8 @@ namespace Com.CalriNo.TickUpDownVolume
                                         backFilledSession.LastBarIndex,
                                         priorSessions[i].FirstBarOfSession.BarId);
                             if (compareLastBackFilledSessionToPrior >= 0) {
-                                firstPriorSessionAfter = i;
                                 equalsPriorSession = compareLastBackFilledSessionToPrior == 0;
+                                firstPriorSessionAfter = equalsPriorSession ? i : i + 1;
                                 if (backFilledSession.PriorSessions.Count == 0)
                                     break;
                             }
@@ -1905,9 +1905,8 @@ namespace Com.CalriNo.TickUpDownVolume
                     if (FirstBarOfSession != null) {
                         session = this;
                     } else {
-                        session = (sessionIx >= 0) ? priorSessions[sessionIx] : null;
+                        session = (sessionIx >= 0) ? priorSessions[sessionIx--] : null;
                     }
-                    sessionIx--;
                     if (session != null) {
                         for (int barId = endBarId; barId >= FirstPrintedBar.BarId; barId--) {
                             BarData barData;
