@@ -36,24 +36,28 @@ namespace Com.CalriNo.Util {
 			}
 			// Note: checkInvalidate is not under lock, because it may be long blocking.
 			int whenShouldInvalidate = checkInvalidate( elapsedInterval + tolerance, requestedInterval, throttle );
+			System.Windows.Forms.Control target;
 			lock( ThreadLock ) {
 				throttle = throttle + whenShouldInvalidate;
 				
 				if( !syncTimer( true ) ) { // Ensure time throttle.
 					return;
 				}
+				target = control;
 			}
-			control.BeginInvoke( invalidateInvoker );
+			target.BeginInvoke( invalidateInvoker );
 		}
 		
 		private void onInvalidateInvoker() {
+			System.Windows.Forms.Control target;
 			lock( ThreadLock ) {
 				if( !syncTimer( true ) ) {
 					return;
 				}
 				invalidateWasInvoked = true;
+				target = control;
 			}
-			control.Invalidate();
+			target.Invalidate();
 			// NOTE: The UI control must call NotifyRefresh(); so the last timer can be set
 			//       correctly. Consider calling NotifyRefresh() always after calling Invalidate() of TimeInvalidate.
 		}
