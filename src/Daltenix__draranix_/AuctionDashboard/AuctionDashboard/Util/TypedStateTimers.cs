@@ -95,7 +95,7 @@ namespace Com.CalriNo.Util {
 							stateRef.Dispose();
 						},
 						stateRef,
-						dueTime,
+						System.Threading.Timeout.Infinite,
 						System.Threading.Timeout.Infinite
 					),
 					isUiInvoke,
@@ -125,12 +125,15 @@ namespace Com.CalriNo.Util {
 							}
 						},
 						stateRef,
-						dueTime,
+						System.Threading.Timeout.Infinite,
 						System.Threading.Timeout.Infinite
 					),
 					isUiInvoke,
 					isInvokeAndDispose
 				);
+			}
+			if( isInvokeAndDispose ) {
+				stateRef.Start( dueTime, System.Threading.Timeout.Infinite );
 			}
 			return stateRef;
 		}
@@ -149,27 +152,29 @@ namespace Com.CalriNo.Util {
 		}
 		
 		internal void DisposeAll() {
+			StateRefBase[] refs;
 			lock( ThreadLock ) {
-				StateRefBase[] refs = stateRefs.ToArray();
-				foreach( var stateRef in refs ) {
-					stateRef.Dispose();
-				}
+				refs = stateRefs.ToArray();
+			}
+			foreach( var stateRef in refs ) {
+				stateRef.Dispose();
 			}
 		}
 		internal void DisposeAllUiOnly() {
+			StateRefBase[] refs;
 			lock( ThreadLock ) {
-				StateRefBase[] refs = stateRefs.ToArray();
-				foreach( var stateRef in refs ) {
-					if( stateRef.IsUiInvoke ) {
-						stateRef.Dispose();
-					}
+				refs = stateRefs.ToArray();
+			}
+			foreach( var stateRef in refs ) {
+				if( stateRef.IsUiInvoke ) {
+					stateRef.Dispose();
 				}
 			}
 		}
 		
 		public void Dispose() {
+			DisposeAll();
 			lock( ThreadLock ) {
-				DisposeAll();
 				uiControl = null;
 				checkInvokeAllDelegate = null;
 				checkInvokeUiDelegate = null;
