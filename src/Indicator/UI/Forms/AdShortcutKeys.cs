@@ -209,6 +209,7 @@ namespace Com.AuctionDashboard.UI.Forms
 						if (shortcuts.TryGetValue(shortcutKeys, out typeName)) {
 							var prevDefinedAction = getAdActionInstanceByName(typeName);
 							prevDefinedAction.ShortcutKeys = Keys.None;
+							removeActionShortcut(shortcutKeys, prevDefinedAction);
 							addedArgs = new ShortcutKeysEventArgs(shortcutKeys, prevDefinedAction, owner);
 						}
 						else {
@@ -246,6 +247,7 @@ namespace Com.AuctionDashboard.UI.Forms
 							if (shortcuts.TryGetValue(shortcutKeys, out typeName)) {
 								var prevDefinedAction = getAdActionInstanceByName(typeName);
 								prevDefinedAction.ShortcutKeys = Keys.None;
+								removeActionShortcut(shortcutKeys, prevDefinedAction);
 								addedArgs = new ShortcutKeysEventArgs(shortcutKeys, prevDefinedAction, owner);
 							}
 							else {
