@@ -138,6 +138,9 @@ namespace Com.AuctionDashboard.Strategies
 				clearSellMarkers(opposingMarkers);
 			}
 
+			if (targetVolume == 0 && opposingVolume == 0)
+				return;
+
 			if (targetVolume >= max * opposingVolume)
 			{
 				if (tickType == TickType.Down)
