@@ -157,6 +157,8 @@ namespace Com.AuctionDashboard.MarketData
             double totalDeltaBuySellPercent = VolumeUtil.GetDeltaBuySellPercent(
                 (this.cumRawBuyVolume + this.cumAbsorbedBids) - (this.cumRawSellVolume + this.cumAbsorbedOffers),
                 (this.cumRawBuyVolume + this.cumAbsorbedBids) + (this.cumRawSellVolume + this.cumAbsorbedOffers));
+            this.cumTabSellDeltaPercent = 0;
+            this.cumTabBuyDeltaPercent = 0;
             if (totalDeltaBuySellPercent < 0)
             {
                 this.cumTabSellDeltaPercent = totalDeltaBuySellPercent;
