@@ -609,7 +609,7 @@ internal class AdBuySellPrint : AbstractAdUiComponent {
             } else if (strategiesBarsHeatMode == 1) {
                 ratio = priceDataLevel1Composite.TrueAuctionAskUpdateCountPct;
                 if (asSell)
-                    ratio = Math.Abs(ratio);
+                    ratio = -ratio;
             } else { 
                 return null;
             }
