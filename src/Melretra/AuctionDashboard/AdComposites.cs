@@ -730,7 +730,7 @@ namespace Com.AuctionDashboard.UI {
 						compositesScaleTogetherVolumes[0] = Math.Max(compositesScaleTogetherVolumes[0], priceData.GetOfVolume(TickType.Total, AbsorbedVolumePolicy.None));
 					}
 					if (composite.Composite.CompositeBarData.MaxVolumePriceFiltered != null) {
-						compositesScaleTogetherVolumes[1] = Math.Max(compositesScaleTogetherVolumes[1], composite.Composite.CompositeBarData.MaxVolumePriceFiltered.Volume(TickType.Total));
+						compositesScaleTogetherVolumes[1] = Math.Max(compositesScaleTogetherVolumes[1], composite.Composite.CompositeBarData.MaxVolumePriceFiltered.Volume(TickType.Total, true));
 					}
 					compositesScaleTogetherDownUpVolumes[0] = Math.Max(compositesScaleTogetherDownUpVolumes[0], composite.Composite.CompositeBarData.GetMaxUpDownVolume(false));
 					compositesScaleTogetherDownUpVolumes[1] = Math.Max(compositesScaleTogetherDownUpVolumes[1], composite.Composite.CompositeBarData.GetMaxUpDownVolume(true));
@@ -744,6 +744,9 @@ namespace Com.AuctionDashboard.UI {
 			} else {
 				PriceData priceData;
 				foreach (CompositeComponent composite in userComposites.Values) {
+					composite.BarProfileComponent.PriceScaleVolumes = new float[2];
+					composite.BarProfileComponent.PriceScaleDownUpVolumes = new float[2];
+					composite.CompositeProfileComponent.PriceScaleDownUpVolumes = new float[2];
 					priceData = composite.Composite.CompositeBarData.GetOfMaxVolumePrice(AbsorbedVolumePolicy.None);
 					if (priceData != null) {
 						composite.BarProfileComponent.PriceScaleVolumes[0] = priceData.GetOfVolume(TickType.Total, AbsorbedVolumePolicy.None);
@@ -751,7 +754,7 @@ namespace Com.AuctionDashboard.UI {
 						composite.BarProfileComponent.PriceScaleVolumes[0] = 0;
 					}
 					if (composite.Composite.CompositeBarData.MaxVolumePriceFiltered != null) {
-						composite.BarProfileComponent.PriceScaleVolumes[1] = composite.Composite.CompositeBarData.MaxVolumePriceFiltered.Volume(TickType.Total);
+						composite.BarProfileComponent.PriceScaleVolumes[1] = composite.Composite.CompositeBarData.MaxVolumePriceFiltered.Volume(TickType.Total, true);
 					} else {
 						composite.BarProfileComponent.PriceScaleVolumes[1] = 0;
 					}
@@ -1553,7 +1556,7 @@ namespace Com.AuctionDashboard.UI {
 						} else if (DisplayMode == 2) {
 							long level1Max = 0;
 							foreach (IOfCompositePair ofCompositePair in Composite) {
-								PriceData priceData = CompositeBarData.GetPriceData(PriceData.Price);
+								PriceData priceData = CompositeBarData.GetPriceData(ofCompositePair.Price);
 								level1Max = Math.Max(level1Max, Math.Max(
 										Math.Max(0, (long) ofCompositePair.Level1Composite.CumInitialAcceptedDepth(true) - (priceData == null ? 0 : priceData.GetOfVolume(TickType.Up, AbsorbedVolumePolicy.None))),
 										Math.Max(0, (long) ofCompositePair.Level1Composite.CumInitialAcceptedDepth(false)- (priceData == null ? 0 : priceData.GetOfVolume(TickType.Down, AbsorbedVolumePolicy.None))
