@@ -191,7 +191,9 @@ namespace Com.CalriNo.TickUpDownVolume
                 !filteredUpDownVolume.fAggregatingTick.AggregationCaptured &&
                 volumeByTickSizeAggregated.TryGetValue(filteredUpDownVolume.fAggregatingTick.AggregatingVolumeOuter(), out vol))
             {
-                vol.RemoveAllVolume(vol);
+                VolumeAtTickSize aggregatingVol = new VolumeAtTickSize(vol.TickSize);
+                aggregatingVol.AddVolume(filteredUpDownVolume.fAggregatingTick.TickType, filteredUpDownVolume.fAggregatingTick.AggregatingVolume);
+                vol.RemoveAllVolume(aggregatingVol);
                 if (vol.RawVolume(TickType.Total) == 0)
                 {
                     volumeByTickSizeAggregated.Remove(vol.TickSize);
@@ -495,7 +497,7 @@ namespace Com.CalriNo.TickUpDownVolume
                     {
                         if (upNeeded && fAggregatingTick.TickType == TickType.Up && vol.TickSize == fAggregatingTick.AggregatingVolumeOuter())
                         {
-                            upWatsDouble += vol.TickSize * ((vol.Volume(TickType.Up) + fAggregatingTick.AggregatingVolumeOuter()) / totalVolume);
+                            upWatsDouble += vol.TickSize * ((vol.Volume(TickType.Up) + fAggregatingTick.AggregatingVolume) / totalVolume);
                             upNeeded = false;
                         }
                         else
@@ -507,7 +509,7 @@ namespace Com.CalriNo.TickUpDownVolume
                     {
                         if (upNeeded && fAggregatingTick.TickType == TickType.Down && vol.TickSize == fAggregatingTick.AggregatingVolumeOuter())
                         {
-                            downWatsDouble += vol.TickSize * ((vol.Volume(TickType.Down) + fAggregatingTick.AggregatingVolumeOuter()) / totalVolume);
+                            downWatsDouble += vol.TickSize * ((vol.Volume(TickType.Down) + fAggregatingTick.AggregatingVolume) / totalVolume);
                             upNeeded = false;
                         }
                         else
@@ -520,11 +522,11 @@ namespace Com.CalriNo.TickUpDownVolume
                 {
                     if (fAggregatingTick.TickType == TickType.Up)
                     {
-                        upWatsDouble += fAggregatingTick.AggregatingVolumeOuter() * (fAggregatingTick.AggregatingVolumeOuter() / totalVolume);
+                        upWatsDouble += fAggregatingTick.AggregatingVolumeOuter() * (fAggregatingTick.AggregatingVolume / totalVolume);
                     }
                     else if (fAggregatingTick.TickType == TickType.Down)
                     {
-                        downWatsDouble += fAggregatingTick.AggregatingVolumeOuter() * (fAggregatingTick.AggregatingVolumeOuter() / totalVolume);
+                        downWatsDouble += fAggregatingTick.AggregatingVolumeOuter() * (fAggregatingTick.AggregatingVolume / totalVolume);
                     }
                 }
             }
@@ -595,6 +597,7 @@ namespace Com.CalriNo.TickUpDownVolume
             {
                 fAggregatingTick.Reset();
             }
+            base.Clear(tickType);
             if (Volume(TickType.Down) == 0)
             {
                 maxPenetratedDownTickSize = 0;
@@ -604,7 +607,6 @@ namespace Com.CalriNo.TickUpDownVolume
                 maxPenetratedUpTickSize = 0;
             }
             invalidateCaches();
-            base.Clear(tickType);
         }
 
         internal override UpDownVolume Clone()
