@@ -84,7 +84,7 @@ namespace Com.AuctionDashboard
                     if ( priorCumOfComposite != null )
                     {
                         ISortedOfCompositePairs cumOfComposite = Ad.AdMarketData.OfCompositeCollection.CreateCompositeSortedOfCompositePairs(new ISortedOfCompositePairs[] { priorCumOfComposite.Composite }, AdBars);
-                        CumOfComposite nextCumOfComposite = new CumOfComposite(this, cumOfComposite, createCompositeBarData(priorBar, targetBar), priorCumOfComposite);
+                        CumOfComposite nextCumOfComposite = new CumOfComposite(this, cumOfComposite, createCompositeBarData(priorCumOfComposite.BarData, targetBar), priorCumOfComposite);
                         targetBar.Tag(BarDataCumOfCompositeTagKey, nextCumOfComposite);
                     }
                 }
