@@ -29,11 +29,11 @@ namespace Com.CalriNo.MarketData {
         }
 
         internal static double Ceil(Bars bars, double price) {
-            return bars.Instrument.MasterInstrument.Round2TickSize(System.Math.Ceiling((price - double.Epsilon) / bars.Instrument.MasterInstrument.TickSize) * bars.Instrument.MasterInstrument.TickSize);
+            return bars.Instrument.MasterInstrument.Round2TickSize(System.Math.Ceiling(System.Math.Round(price / bars.Instrument.MasterInstrument.TickSize, 9)) * bars.Instrument.MasterInstrument.TickSize);
         }
 
         internal static double Floor(Bars bars, double price) {
-            return bars.Instrument.MasterInstrument.Round2TickSize(System.Math.Floor((price + double.Epsilon) / bars.Instrument.MasterInstrument.TickSize) * bars.Instrument.MasterInstrument.TickSize);
+            return bars.Instrument.MasterInstrument.Round2TickSize(System.Math.Floor(System.Math.Round(price / bars.Instrument.MasterInstrument.TickSize, 9)) * bars.Instrument.MasterInstrument.TickSize);
         }
     }
 }
