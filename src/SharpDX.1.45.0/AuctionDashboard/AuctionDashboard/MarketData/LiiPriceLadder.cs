@@ -930,7 +930,7 @@ namespace Com.CalriNo.MarketData
 							
 							
 							
-							if (enumerator.Current.MaxVolumeChangeAllTime > pair.AllTimeMaxChange.MaxVolumeChangeAllTime)
+							if (Math.Abs(enumerator.Current.MaxVolumeChangeAllTime) > Math.Abs(pair.AllTimeMaxChange.MaxVolumeChangeAllTime))
 							{
 								pair.AllTimeMaxChange = enumerator.Current;
 	
