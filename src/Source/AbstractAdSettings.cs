@@ -262,7 +262,7 @@ namespace Com.AuctionDashboard
                     }
 
                     // If we didn't get the field info, skip to next element.
-                    if (fieldInfo == null)
+                    if (fieldInfo == null || Type.GetType(fieldTypeFullName) == null)
                     {
                         Logger.LogAndPrintIfDebug(ManagedLogger.LogLevel.Information, "AbstractAdSettings (", GetType().Name, ") ReadXml: failed to get field for element: ", reader.Name, ", Name=", fieldName, ", FieldTypeFullName=", fieldTypeFullName, ".");
                         reader.Skip();
@@ -333,7 +333,7 @@ namespace Com.AuctionDashboard
                 }
             }
             // Read to end of element.
-            while (reader.Read()) { }
+            reader.ReadEndElement();
         }
 
         /// <summary>
@@ -378,7 +378,7 @@ namespace Com.AuctionDashboard
                         }
                         else
                         {
-                            value = Convert.ChangeType(fieldInfo.GetValue(this), sourceType, CultureInfo.InvariantCulture);
+                            value = fieldInfo.GetValue(this) == null ? null : Convert.ChangeType(fieldInfo.GetValue(this), sourceType, CultureInfo.InvariantCulture);
                         }
                         // NOTE: no namespace support right now.
                         // Serialize flat; assume field name won't change.
