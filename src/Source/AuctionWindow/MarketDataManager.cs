@@ -1748,7 +1748,7 @@ internal class MarketDataManager :IDisposable, IMarkerStrategyProvider<PriceMark
 				{
 				Delta = delta;
 				Volume = getCumVolume() - cumVolume;
-				cumVolume = 0;
+				cumVolume = getCumVolume();
 				}
 
 			internal			void										OnCumVolumeClear()
