@@ -505,8 +505,10 @@ namespace Com.AuctionDashboard.Strategies
                 }
               }
               else if (Math.Abs(newCandidateCumTaDelta) < Math.Abs(this.delta) * 0.86) {
-                this.delta = newCandidateCumTaDelta;
-                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out this.projection)) {
+                Double pVar;
+                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out pVar)) {
+                  this.delta = newCandidateCumTaDelta;
+                  this.projection = pVar;
                   this.MidPrice = this.HighPrice;
                   this.HighPrice = PriceUtil.Round(barData.Bars, this.MidPrice + this.projection);
                   this.LowPrice = PriceUtil.Round(barData.Bars, this.MidPrice - this.projection);
@@ -516,7 +518,7 @@ namespace Com.AuctionDashboard.Strategies
               }
             }
             else if (barData.Lowest.Price < this.LowPrice) {
-              if (barData.Lowest.Price > this.MidPrice - this.projection * 0.14) {
+              if (barData.Lowest.Price < this.MidPrice - this.projection * 0.14) {
                 isReprojected = false;
                 return true;
               }
@@ -534,8 +536,10 @@ namespace Com.AuctionDashboard.Strategies
                 }
               }
               else if (Math.Abs(newCandidateCumTaDelta) < Math.Abs(this.delta) * 0.86) {
-                this.delta = newCandidateCumTaDelta;
-                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out this.projection)) {
+                Double pVar;
+                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out pVar)) {
+                  this.delta = newCandidateCumTaDelta;
+                  this.projection = pVar;
                   this.MidPrice = this.LowPrice;
                   this.HighPrice = PriceUtil.Round(barData.Bars, this.MidPrice + this.projection);
                   this.LowPrice = PriceUtil.Round(barData.Bars, this.MidPrice - this.projection);
