@@ -227,6 +227,7 @@ namespace Com.AuctionDashboard.UI {
       set {
         if (staleAutoMarker == value) { return; }
         staleAutoMarker = value;
+        if (DefaultText == null) { return; }
         if (staleAutoMarker) {
           Text = string.Format(Com.AuctionDashboard.Resources.AdResources.AdPriceMarker_StaleAutoMarkerPrefix, DefaultText);
         } else {
