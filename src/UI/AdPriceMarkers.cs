@@ -630,7 +630,7 @@ namespace Com.AuctionDashboard.UI
             this.FillRect(this.Bounds, AdPlots.BackColorBrush);
             this.Args.G.DrawLine(AdPlots.ControlPen, this.Bounds.X, this.Bounds.Y, this.Bounds.X, this.Bounds.Bottom);
 
-            if (setupForPlotTag)
+            if (setupForPlotTag && this.AdProps.Chart.ShowPriceMarkerChartText)
             {
                 setupForPlotTag = false;
             }
