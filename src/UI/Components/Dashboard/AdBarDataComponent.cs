@@ -432,7 +432,7 @@ namespace Com.AuctionDashboard.UI
                         IsTpoBackFill = SortedPrices.DataType >= DataType.Tpo && SortedPrices.BarId >= 0 &&
                                         SortedPrices.Parent != null &&
                                         !ReferenceEquals(SortedPrices, Ad.AdMarketData.SessionData.LastBarOfSession);
-                        HighlightLastTick = ReferenceEquals(SortedPrices, SortedPrices.Parent.LastBarOfSession)
+                        HighlightLastTick = SortedPrices.Parent != null && ReferenceEquals(SortedPrices, SortedPrices.Parent.LastBarOfSession)
                                                 && !SortedPrices.Parent.IsPriorSession &&
                                             (AdProps.Bars.BarDisplayMode & AdSettings.BarDisplayMode.Text) ==
                                             AdSettings.BarDisplayMode.Text;
