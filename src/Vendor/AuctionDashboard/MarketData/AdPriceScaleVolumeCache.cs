@@ -287,6 +287,8 @@ namespace Com.AuctionDashboard.MarketData
                 SessionData.MaxPriceVolumeBarFiltered.MaxVolumePriceFiltered != null
                 )
                 currentSessionVolumes[1]	= SessionData.MaxPriceVolumeBarFiltered.MaxVolumePriceFiltered.Volume( TickType.Total, true );
+            else
+                currentSessionVolumes[1]	= 0;
         }
 
 
@@ -431,7 +433,7 @@ namespace Com.AuctionDashboard.MarketData
             if( SessionData.SessionBar.MaxVolumePrice != null )
                 volumes[ 0 ]	= SessionData.SessionBar.MaxVolumePrice.Volume( TickType.Total );
             if( SessionData.SessionBar.MaxVolumePriceFiltered != null )
-                volumes[ 1 ]	= SessionData.SessionBar.MaxVolumePriceFiltered.Volume( TickType.Total );
+                volumes[ 1 ]	= SessionData.SessionBar.MaxVolumePriceFiltered.Volume( TickType.Total, true );
 
 
             switch( AdProps.SessionProfiles.ProfileSelection )
@@ -461,7 +463,7 @@ namespace Com.AuctionDashboard.MarketData
                         if( priorOverlayBar.MaxVolumePrice != null )
                             volumes[ 0 ]	= Math.Max( volumes[ 0 ], ( float ) priorOverlayBar.MaxVolumePrice.Volume( TickType.Total ) );
                         if( priorOverlayBar.MaxVolumePriceFiltered != null )
-                            volumes[ 1 ]	= Math.Max( volumes[ 1 ], ( float ) priorOverlayBar.MaxVolumePriceFiltered.Volume( TickType.Total ) );
+                            volumes[ 1 ]	= Math.Max( volumes[ 1 ], ( float ) priorOverlayBar.MaxVolumePriceFiltered.Volume( TickType.Total, true ) );
                     }
                     break;
             }
