@@ -184,6 +184,8 @@ namespace Com.AuctionDashboard
 			bool raiseEvent;
 			lock (ThreadLock)
 			{
+				if (!isAdjusting)
+					return;
 				now = DateTime.UtcNow.Ticks;
 				if (priorEvtTime == 0)
 				{
