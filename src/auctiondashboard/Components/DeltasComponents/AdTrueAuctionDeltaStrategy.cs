@@ -121,6 +121,7 @@ namespace Com.AuctionDashboard.Strategies
                 this.barData = barData;
                 CumTaDeltaHasTouchedZero = -1;
                 PriorBarTaDelta = priorBarTaDelta;
+                RawCumTaDelta = priorBarTaDelta == null ? 0 : priorBarTaDelta.RawCumTaDelta;
                 }
 
             internal void UpdateAll()
@@ -311,14 +312,14 @@ namespace Com.AuctionDashboard.Strategies
 
                 internal bool IsCoveredBy(BarData bar, SessionAverages sessionAverages)
                     {
-                    if(Math.Max(bar.Highest.Price - MidPrice, MidPrice - bar.Lowest.Price) + bar.Bars.Instrument.MasterInstrument.TickSize >= Delta / sessionAverages.AvgTaDeltaPerPriceRange)
+                    if(Math.Max(bar.Highest.Price - MidPrice, MidPrice - bar.Lowest.Price) + bar.Bars.Instrument.MasterInstrument.TickSize >= Math.Abs(Delta) / sessionAverages.AvgTaDeltaPerPriceRange)
                         return true;
                     else return sessionAverages.parent.TranzitionZonesBreakWhenCrossed && (bar.Highest.Price > this.HighPrice || bar.Lowest.Price < this.LowPrice);
                     }
 
                 internal bool IsCoveredBy(BarData bar, SessionAverages sessionAverages, double barTav)
                     {
-                    if(Math.Max(Math.Max(bar.Highest.Price, bar.Lowest.Price + barTav) - MidPrice, MidPrice - Math.Min(bar.Lowest.Price, bar.Highest.Price - barTav)) + bar.Bars.Instrument.MasterInstrument.TickSize >= Delta / sessionAverages.AvgTaDeltaPerPriceRange)
+                    if(Math.Max(Math.Max(bar.Highest.Price, bar.Lowest.Price + barTav) - MidPrice, MidPrice - Math.Min(bar.Lowest.Price, bar.Highest.Price - barTav)) + bar.Bars.Instrument.MasterInstrument.TickSize >= Math.Abs(Delta) / sessionAverages.AvgTaDeltaPerPriceRange)
                         return true;
                     else return sessionAverages.parent.TranzitionZonesBreakWhenCrossed && (bar.Highest.Price > this.HighPrice || bar.Lowest.Price < this.LowPrice);
                     }
@@ -407,6 +408,7 @@ namespace Com.AuctionDashboard.Strategies
             internal SessionAverages Clone()
                 {
                 SessionAverages clone = new SessionAverages();
+                clone.parent = parent;
                 clone.AvgTaDeltaPerPriceRange = AvgTaDeltaPerPriceRange;
                 clone.AvgTaDeltaPerPriceRangeCount = AvgTaDeltaPerPriceRangeCount;
                 clone.CumTaDelta = CumTaDelta;
@@ -534,8 +536,8 @@ namespace Com.AuctionDashboard.Strategies
                 {
                 closeBar(SessionData.LastBarOfSession);
                 }
-            SessionData.Tag(SessionAveragesKey, currentSessionAverages.Clone());
-            currentSessionAverages.Reset();
+            SessionData.Tag(SessionAveragesKey, currentSessionAverages);
+            currentSessionAverages = new SessionAverages(this);
             }
 
         private void handleBeforeNewBar(object sender, SessionData.BeforeNewBarEventArgs e)
@@ -548,6 +550,8 @@ namespace Com.AuctionDashboard.Strategies
                     priorBarTaDelta = closeBar(priorBar);
                 else
                     priorBarTaDelta = null;
+            if(priorBarTaDelta != null && priorBar.Parent != e.NewBar.Parent)
+                priorBarTaDelta = null; // the first bar of a session: its raw cum delta starts afresh, as in ResetStrategy
 
             e.NewBar.Tag(BarTaDeltaKey, new BarTaDelta(this, currentSessionAverages, e.NewBar, priorBarTaDelta));
             }
