@@ -13,6 +13,7 @@ namespace Com.AuctionDashboard.NinjaScript
     public abstract class AdIndicator : NinjaTrader.Indicator.Indicator
     {
         private Object ThreadLock = new Object();
+        private bool adStartFailed; // AdOnStartUp threw
         private byte lifetime; // 0 = invalid, 1 = Initializing, 2 = Initialized, 3 = StartingUp, 4 = StartedUp, 5 = AdStartingUp, 6= AdStartedUp, 7 = Terminated
         private int flushThroughLastLastIndex;
 
@@ -33,7 +34,7 @@ namespace Com.AuctionDashboard.NinjaScript
             get 
             { 
                 lock (ThreadLock)
-                    return lifetime < 7 && AdIndicatorInstance != null && AdIndicatorInstance.AdIsInitialized;
+                    return lifetime < 7 && !adStartFailed && AdIndicatorInstance != null && AdIndicatorInstance.AdIsInitialized;
             } 
         }
 
@@ -232,7 +233,7 @@ namespace Com.AuctionDashboard.NinjaScript
             {
                 // failure, remove AdIndicator from NsiIndicators
                 AdNinjaScriptInterface ad;
-                lock (ThreadLock) ad = AdNsi;
+                lock (ThreadLock) { ad = AdNsi; adStartFailed = true; }
 
                 if (ad != null) ad.RemoveAdIndicator(this);
 
@@ -274,7 +275,7 @@ namespace Com.AuctionDashboard.NinjaScript
             finally
             {
                 AdNinjaScriptInterface ad;
-                lock (ThreadLock) ad = AdNsi;
+                lock (ThreadLock) ad = AdIndicatorInstance == null ? null : AdNsi;
 
                 if (ad != null) ad.RemoveAdIndicator(this);
             }
@@ -297,7 +298,7 @@ namespace Com.AuctionDashboard.NinjaScript
         protected sealed override void OnBarUpdate()
         {
             lock (ThreadLock)
-                if (lifetime > 6) return;
+                if (lifetime > 6 || adStartFailed || AdIndicatorInstance == null) return;
 
             if (Historical)
             {
