@@ -262,6 +262,7 @@ namespace Com.AuctionDashboard.Strategies
                         {
                             lock (MarketDataTreeLock)
                             {
+                                if (IsDisposed || priceZoneGuids == null) return;
                                 priceZonesCopy.Iterate((price, priceZone) =>
                                 {
                                     priceZoneGuids.Add(Ad.AdPriceZones.AddPriceZone(price, priceZone.StartBarId, Ad.AdPlots.BuySellBrush(priceZone.Delta, Brightness.Dim, Alpha.Low).Color, PriceZoneStyle.Narrow));
