@@ -93,6 +93,10 @@ namespace Com.AuctionDashboard.UI
             }
         }
 
+        private static Pen clonePen(Pen pen) {
+            return pen == null ? null : (Pen)pen.Clone();
+        }
+
         private AdIa AdIa
         { get { return Ad.AdAuctionVisualizer.AdIa; } }
 
@@ -132,12 +136,12 @@ namespace Com.AuctionDashboard.UI
             }
 
             try {
-                entryPricePenCached = AdChartControl.EntryPricePen;
-                limitOrderPenCached = AdChartControl.LimitOrderPen;
-                profitTargetPenCached = AdChartControl.ProfitTargetPen;
-                stopLimitOrderPenCached = AdChartControl.StopLimitOrderPen;
-                stopLossPenCached = AdChartControl.StopLossPen;
-                stopMarketOrderPenCached = AdChartControl.StopMarketOrderPen;
+                entryPricePenCached = clonePen(AdChartControl.EntryPricePen);
+                limitOrderPenCached = clonePen(AdChartControl.LimitOrderPen);
+                profitTargetPenCached = clonePen(AdChartControl.ProfitTargetPen);
+                stopLimitOrderPenCached = clonePen(AdChartControl.StopLimitOrderPen);
+                stopLossPenCached = clonePen(AdChartControl.StopLossPen);
+                stopMarketOrderPenCached = clonePen(AdChartControl.StopMarketOrderPen);
             }
             catch (Exception ex) {
                 LogAndPrint(ManagedLogger.LogLevel.Warning, ex, "AdOneClickChartTrading.Initialize: Caught Exception getting Pens.");
