@@ -284,7 +284,7 @@ namespace Com.AuctionDashboard.UI
 				{
 					FillRect(x, y - this.Args.PixPerTickHalf, width, this.Args.PixPerTickHalf,
 						getBrush(-1, askPct));
-					FillRect(x, y - this.Args.PixPerTickHalf, width, this.Args.PixPerTickHalf,
+					FillRect(x, y, width, this.Args.PixPerTickHalf,
 						getBrush(1, bidPct));
 				}
 				else
