@@ -651,6 +651,10 @@ namespace Com.AuctionDashboard.UI.Forms
             }
             liiHighVolumeFixedValue.Value = (decimal)StrategiesSettings.LiiHighVolumeChangeFixedValue;
 
+            StrategiesSettings.LiiHighVolumeChangeMethod = (int)liiHighVolumeChangeUsesPercent.Tag;
+            liiHighVolumeChangeUsesPercent.Checked = (StrategiesSettings.LiiHighVolumeChangeMethod == 0);
+            liiHighVolumeChangeUsesFixed.Checked = (StrategiesSettings.LiiHighVolumeChangeMethod == 1);
+
             updateLiiCurrentHighVolumeLabel();
 
             if (liiHighDeltaValue.Tag == null)
