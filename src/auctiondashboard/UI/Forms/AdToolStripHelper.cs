@@ -598,6 +598,7 @@ namespace Com.AuctionDashboard.UI.Forms
 
                     savedViewsMenu.Click += new EventHandler((m, n) =>
                     {
+                        ((AdPropertyView)((ToolStripMenuItem)m).Tag).SetAdChartLinkerIgnoreProperties = true;
                         ((AdPropertyView)((ToolStripMenuItem)m).Tag).InvokeAllProperties();
                     });
 
