@@ -93,6 +93,7 @@ namespace Com.CalriNo.Util {
 
         private void onTimerTick(Object state) {
             lock(this.ThreadLock) {
+                if (this.msgTimer == null) { return; }
                 if (this.msgQueue.Count == 0) {
                     this.msgTimer.Timer.Change(Timeout.Infinite, Timeout.Infinite);
                     this.timerIsRunning = false;
