@@ -121,7 +121,10 @@ namespace Com.AuctionDashboard.UI.Forms
 
 			Ad.AdShortcutKeys.RemoveAllShortcuts();
 			clearModifiedActions();
+			foreach (ListViewItem item in shortcutList.Items)
+				item.SubItems[1].Text = "";
 			keysTabPage.Tag = false;
+			undoTabChangesButton.Enabled = false;
 		}
 
 		private void undoTabChangesButton_Click(object sender, EventArgs e)
@@ -257,6 +260,15 @@ namespace Com.AuctionDashboard.UI.Forms
 						// reopen the editor to choose another shortcut, then return
 						BeginInvoke((MethodInvoker)(()=>handleEditor(chosenKeys, target, shortcutItem)));
 						return;
+					}
+
+					if (!modifiedActionsContainsAction(owner))
+					{
+						foreach (ListViewItem ownerItem in shortcutList.Items)
+						{
+							if (ownerItem.Tag == owner)
+								modifiedShortcuts.Add(new ModifiedShortcut(owner.ShortcutKeys, owner, ownerItem.SubItems[1], Ad));
+						}
 					}
 				}
 
