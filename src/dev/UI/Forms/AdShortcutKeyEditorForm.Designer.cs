@@ -39,9 +39,9 @@ namespace Com.AuctionDashboard.UI.Forms {
             this.mainTable.Controls.Add(this.modifiersFlow, 1, 0);
             this.mainTable.Controls.Add(this.keyLabel, 0, 1);
             this.mainTable.Controls.Add(this.keyComboBox, 1, 1);
-            this.mainTable.Controls.Add(this.buttonFlow, 1, 3);
-            this.mainTable.Controls.Add(this.recordButton, 0, 3);
-            this.mainTable.Controls.Add(this.record, 1, 3);
+            this.mainTable.Controls.Add(this.buttonFlow, 0, 3);
+            this.mainTable.Controls.Add(this.recordButton, 0, 2);
+            this.mainTable.Controls.Add(this.record, 1, 2);
             this.mainTable.Name = "mainTable";
             // modifiersLabel
             resources.ApplyResources(this.modifiersLabel, "modifiersLabel");
