@@ -1176,7 +1176,7 @@ namespace Com.AuctionDashboard.UI
                         buttonAndParent.Parent.PropertyChanged -= new EventHandler<AdPropertyChangedEventArgs>(handlePropertyChanged);
                     }
 
-                    buttons.Remove(buttonAndParent.PreferredLeftTRoRightIndex);
+                    buttons.RemoveAt(buttons.IndexOfValue(buttonAndParent));
                 }
 
                 Invalidate();
