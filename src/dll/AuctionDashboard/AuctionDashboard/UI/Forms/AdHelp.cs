@@ -235,7 +235,7 @@ namespace Com.AuctionDashboard.UI.Forms
         }
         internal static Point GetControlCenterInScreenCoords(Control control)
         {
-            return control.PointToScreen(new Point(Math.Max(0, control.Bounds.X + control.Bounds.Width / 2), Math.Max(0, control.Bounds.Y + control.Bounds.Height / 3)));
+            return control.PointToScreen(new Point(Math.Max(0, control.Bounds.Width / 2), Math.Max(0, control.Bounds.Height / 3)));
         }
     }
     #endregion
