@@ -1102,7 +1102,7 @@ namespace Com.AuctionDashboard.UI
           weight = priceDataLevel1Composite.TrueAuctionAskUpdateCountPct;
 
           if ( asSell )
-            weight = Math.Abs( weight );
+            weight = -weight;
         }
         else
           return null;
