@@ -169,7 +169,7 @@ namespace Com.AuctionDashboard.NinjaScript
             lock (EventLock)
             {
                 this.adIndicators.AddRange(adIndicators);
-                foreach (AdIndicator adIndicator in this.adIndicators) { adIndicator.InvokeAdOnStartUp(); }
+                foreach (AdIndicator adIndicator in adIndicators) { adIndicator.InvokeAdOnStartUp(); }
             }
         }
 
@@ -183,7 +183,7 @@ namespace Com.AuctionDashboard.NinjaScript
             lock (EventLock)
             {
                 this.adStrategies.AddRange(adStrategies);
-                foreach (AdStrategy adStrategy in this.adStrategies) { adStrategy.InvokeAdOnStartUp(); }
+                foreach (AdStrategy adStrategy in adStrategies) { adStrategy.InvokeAdOnStartUp(); }
             }
         }
 
