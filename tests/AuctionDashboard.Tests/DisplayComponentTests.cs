@@ -99,6 +99,21 @@ namespace AuctionDashboard.Tests
 				Assert.Equal(new[] { show, show, show }, enabled());
 				host.Run<A.ChartMode_AvOnly>();
 				Assert.Equal(new[] { false, false, false }, enabled());
+
+				// selling bars: the zone of a strong bar is not covered by the small bars after it
+				var events = new List<EventArgs>();
+				for (int i = 1; i <= 8; i++)
+				{
+					DateTime t = ChartHost.Tuesday.AddHours(10).AddMinutes(5 * i);
+					events.Add(new MarketDataEventArgs(MarketDataType.Ask, t, 100.25, 10));
+					events.Add(new MarketDataEventArgs(MarketDataType.Bid, t, 100.0, 10));
+					events.Add(new MarketDataEventArgs(MarketDataType.Last, t.AddSeconds(1), 100.0, i == 4 ? 100 : 5));
+				}
+				host.Play(events);
+				lock (host.Ad.AdMarketData.MarketDataTreeLock)
+				{
+					Assert.Equal(-100, host.Ad.AdMarketData.AdTrueAuctionDeltaStrategy.GetCurrenTransitionZone(host.Ad.AdMarketData.SessionData).Delta);
+				}
 			}
 		}
 

@@ -47,6 +47,7 @@ namespace AuctionDashboard.Tests
 				Assert.False(host.Ad.AdIsHeadlessInstance);
 				host.Replay.Remove(host.Ad);
 				Assert.True(host.OnUi(() => host.Chart.ChartControl.HorizontalGridLines && host.Chart.ChartControl.VerticalGridLines));
+				Assert.Equal(2f, host.OnUi(() => host.Chart.ChartControl.EntryPricePen.Width));
 				Assert.False(host.Ad.AdIsAlive);
 			}
 		}
@@ -132,6 +133,12 @@ namespace AuctionDashboard.Tests
 				string prices;
 				Assert.True(ad.AdProps.TryGetSerialized("LifeCycleTests.Blob", out prices));
 				Assert.Equal("100.25", prices);
+
+				// settings saved inside a larger document (a workspace of two charts) leave the rest of it to be read
+				var both = new XmlSerializer(typeof(AdSettings[]));
+				var writer = new StringWriter();
+				both.Serialize(writer, new[] { new AdSettings(), ad.SerSettings });
+				Assert.Equal(7, ((AdSettings[])both.Deserialize(new StringReader(writer.ToString())))[1].Filter.FilterSize);
 			}
 		}
 

@@ -32,7 +32,7 @@ namespace AuctionDashboard.Tests
 			return events;
 		}
 
-		static string Log()
+		internal static string Log()
 		{
 			string file = Path.Combine(Path.Combine(NinjaTrader.Cbi.Core.UserDataDir, "log"), "log.txt");
 			if (!File.Exists(file)) return "";
@@ -309,6 +309,13 @@ namespace AuctionDashboard.Tests
 				});
 				Until(() => host.Ad.AdPropertyViews.GetPropertyView("mine") != null, "the view is saved");
 				Assert.Contains("mine", File.ReadAllText(AppDataFile("Views")));
+				var action = host.Ad.AdActions.GetAction(typeof(AdActions.Filter_OnOff));
+				AdPropertyView view = host.Ad.AdPropertyViews.GetPropertyView("mine");
+				AdShortcutKeys.IShortcutKeysTarget owner;
+				Keys keys = Keys.Control | Keys.Alt | Keys.V;
+				Assert.True(host.OnUi(() => host.Ad.AdShortcutKeys.SetShortcutKeys(action, keys) && host.Ad.AdShortcutKeys.SetShortcutKeys(view, keys)));
+				Assert.True(host.Ad.AdShortcutKeys.TryGetOwner(keys, out owner));
+				Assert.Same(view, owner);
 
 				host.OnUi(() => host.Ad.AdProps.Filter.FilterSize = 300);
 				Until(() => host.OnUi(() => ViewItem(host, "mine")) != null, "the Views menu lists the view");

@@ -301,6 +301,7 @@ namespace AuctionDashboard.Tests
 			using (var host = new ChartHost())
 			{
 				host.Replay.Remove(host.Ad);
+				int logged = MarkersAlertsViewsTests.Log().Length;
 				var user = new UserIndicator();
 				host.Replay.Add(user);
 				Assert.Equal(0, user.StartUps);
@@ -309,6 +310,9 @@ namespace AuctionDashboard.Tests
 				Until(() => (box = host.OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == AdResources.AdIndicator_Exception_DialogCaption))) != null, "an error message box");
 				Assert.Contains("No AuctionDashboard instance found.", (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
 				host.OnUi(() => box.Close());
+				host.Replay.Play(ChartHost.Events(ChartHost.Tuesday, 11));
+				host.Replay.Remove(user);
+				Assert.DoesNotContain("method for UserIndicator", MarkersAlertsViewsTests.Log().Substring(logged));
 			}
 		}
 
