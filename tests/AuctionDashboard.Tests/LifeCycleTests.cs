@@ -37,7 +37,6 @@ namespace AuctionDashboard.Tests
 			return (AdSettings)serializer.Deserialize(new StringReader(writer.ToString()));
 		}
 
-		// Job 1
 		[Fact]
 		public void TheIndicatorTakesOverTheChartAndGivesItBackWhenRemoved()
 		{
@@ -72,7 +71,6 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// Job 2
 		[Fact]
 		public void TheFilterButtonTurnsTheFilterOnRepaintsTheChartAndOnlyTradesOfTheFilterSizeCountAsFilteredVolume()
 		{
@@ -110,7 +108,6 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// Job 3
 		[Fact]
 		public void OnChartSettingsSavedWithTheChartComeBackWithTheIndicator()
 		{
@@ -164,7 +161,6 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// Job 4
 		[Fact]
 		public void DebugFlagsInTheServiceOptionsFileTurnOnDebugLoggingExceptTheOnesTakenOut()
 		{
@@ -192,7 +188,6 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// Job 18
 		[Fact]
 		public void TheChartSaysWaitingForTickDataUntilTheFirstTradeArrives()
 		{
@@ -205,7 +200,6 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// Job 26
 		[Fact]
 		public void BackFillRebuildsThePriorSessionFromThePlayedTicks()
 		{
@@ -225,7 +219,6 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// Job 30
 		[Fact]
 		public void StaticServicesAreReleasedWhenTheLastIndicatorCloses()
 		{

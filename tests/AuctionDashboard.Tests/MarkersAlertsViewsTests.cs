@@ -59,7 +59,7 @@ namespace AuctionDashboard.Tests
 			return list;
 		}
 
-		// ---------- 15 Price markers ----------
+		// ---------- Price markers ----------
 
 		[Fact]
 		public void UserAndSessionMarkersAreSavedWithTheChart()
@@ -102,7 +102,7 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// ---------- 16 Alerts at volume ----------
+		// ---------- Alerts at volume ----------
 
 		[Fact]
 		public void TheAlertAtVolumeFormAddsAPriceVolumeAlertThatFiresWhenThePriceReachesTheVolume()
@@ -130,7 +130,7 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// ---------- 17 Alert actions ----------
+		// ---------- Alert actions ----------
 
 		[Fact]
 		public void AFiredAlertSendsItsEmailAndRaisesTheNinjaScriptEvent()
@@ -165,7 +165,7 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// ---------- 19 Delta algorithm ----------
+		// ---------- Delta algorithm ----------
 
 		[Fact]
 		public void TheDeltaMenuSwitchesTheDeltaStrengthMarkupToAtPriceDeltas()
@@ -186,7 +186,7 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// ---------- 20 Chart look ----------
+		// ---------- Chart look ----------
 
 		[Fact]
 		public void AColourPalettePresetIsSavedAndReadBackWithItsColours()
@@ -205,7 +205,7 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// ---------- 21 Zoom and auto scale ----------
+		// ---------- Zoom and auto scale ----------
 
 		[Fact]
 		public void ThePinMenuSetsTheAutoScaleMode()
@@ -230,7 +230,7 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// ---------- 22 Toolbar ----------
+		// ---------- Toolbar ----------
 
 		static ToolStrip Toolbar(ChartHost host)
 		{
@@ -255,7 +255,7 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// ---------- 23 Shortcut keys and mouse gestures ----------
+		// ---------- Shortcut keys and mouse gestures ----------
 
 		[Fact]
 		public void AShortcutKeyIsSavedAndPutOnTheToolbarAndAGestureIsSavedAndReset()
@@ -284,7 +284,7 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// ---------- 24 Views ----------
+		// ---------- Views ----------
 
 		static ToolStripMenuItem ViewItem(ChartHost host, string name)
 		{
@@ -328,7 +328,7 @@ namespace AuctionDashboard.Tests
 			}
 		}
 
-		// ---------- 25 Chart linking ----------
+		// ---------- Chart linking ----------
 
 		[Fact]
 		public void ChartsInOneLinkGroupShareTheirSettings()
