@@ -5071,9 +5071,9 @@ namespace Com.AuctionDashboard
         internal static VolumeDisplayMode RestrictVolumeDisplayMode( VolumeDisplayMode volumeDisplayMode )
         {
             Array values = Enum.GetValues( typeof( VolumeDisplayMode ) );
-            foreach( VolumeDisplayMode enun in values )
-                if( volumeDisplayMode == enun )
-                    return enun;
+            foreach( VolumeDisplayMode mode in values )
+                if( volumeDisplayMode == mode )
+                    return mode;
 
             return VolumeDisplayMode.Volume; // default on invalid value ...
         }

@@ -70,10 +70,10 @@ namespace Com.AuctionDashboard.Strategies
 
 		private void deSerialize()
 		{
-			string seria;
-			if (AdProps.TryGetSerialized("LargeTradeVolumeLevels.Properties", out seria) && !string.IsNullOrEmpty(seria))
+			string serialized;
+			if (AdProps.TryGetSerialized("LargeTradeVolumeLevels.Properties", out serialized) && !string.IsNullOrEmpty(serialized))
 			{
-				var props = AdPlatformHub.XmlDeSerializeObject<AdPropertyView.PropertyValue[]>(seria);
+				var props = AdPlatformHub.XmlDeSerializeObject<AdPropertyView.PropertyValue[]>(serialized);
 				if (props == null)
 				{
 					return;

@@ -440,10 +440,10 @@ namespace Com.AuctionDashboard.Strategies
       internal static Boolean TryCreateTransitionZone(BarData barData, ITrueAuctionDelta barTaDelta, Int64 delta, NewZonePredicate newZonePredicate, out TransitionZone transitionZone)
       {
         if (barTaDelta.AvgTaDeltaPerPriceRange > 0 && barData.Count > 0) {
-          Double pVar;
-          if (tryProject(delta, barTaDelta, tickSize(barData), out pVar)) {
+          Double newProjection;
+          if (tryProject(delta, barTaDelta, tickSize(barData), out newProjection)) {
             transitionZone = new TransitionZone();
-            transitionZone.projection = pVar;
+            transitionZone.projection = newProjection;
             transitionZone.delta = delta;
             transitionZone.StartBarId = barData.BarId;
             transitionZone.MidPrice = barData.ClosePrice.Price;
@@ -492,10 +492,10 @@ namespace Com.AuctionDashboard.Strategies
                 return true;
               }
               else if (this.delta > 0 ? newCandidateCumTaDelta >= this.delta * 1.14 : newCandidateCumTaDelta <= this.delta * 1.14) {
-                Double pVar;
-                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out pVar)) {
+                Double newProjection;
+                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out newProjection)) {
                   this.delta = (Int64)(this.delta * 1.14);
-                  this.projection = Math.Min(this.projection * 1.14, pVar);
+                  this.projection = Math.Min(this.projection * 1.14, newProjection);
                   Double priorHighPrice = this.HighPrice;
                   this.HighPrice = PriceUtil.Round(barData.Bars, this.HighPrice + this.projection);
                   this.LowPrice = this.MidPrice;
@@ -505,10 +505,10 @@ namespace Com.AuctionDashboard.Strategies
                 }
               }
               else if (Math.Abs(newCandidateCumTaDelta) < Math.Abs(this.delta) * 0.86) {
-                Double pVar;
-                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out pVar)) {
+                Double newProjection;
+                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out newProjection)) {
                   this.delta = newCandidateCumTaDelta;
-                  this.projection = pVar;
+                  this.projection = newProjection;
                   this.MidPrice = this.HighPrice;
                   this.HighPrice = PriceUtil.Round(barData.Bars, this.MidPrice + this.projection);
                   this.LowPrice = PriceUtil.Round(barData.Bars, this.MidPrice - this.projection);
@@ -523,10 +523,10 @@ namespace Com.AuctionDashboard.Strategies
                 return true;
               }
               else if (this.delta > 0 ? newCandidateCumTaDelta >= this.delta * 1.14 : newCandidateCumTaDelta <= this.delta * 1.14) {
-                Double pVar;
-                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out pVar)) {
+                Double newProjection;
+                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out newProjection)) {
                   this.delta = (Int64)(this.delta * 1.14);
-                  this.projection = Math.Min(this.projection * 1.14, pVar);
+                  this.projection = Math.Min(this.projection * 1.14, newProjection);
                   Double priorLowPrice = this.LowPrice;
                   this.LowPrice = PriceUtil.Round(barData.Bars, this.LowPrice - this.projection);
                   this.HighPrice = this.MidPrice;
@@ -536,10 +536,10 @@ namespace Com.AuctionDashboard.Strategies
                 }
               }
               else if (Math.Abs(newCandidateCumTaDelta) < Math.Abs(this.delta) * 0.86) {
-                Double pVar;
-                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out pVar)) {
+                Double newProjection;
+                if (tryProject(newCandidateCumTaDelta, barTaDelta, tickSize(barData), out newProjection)) {
                   this.delta = newCandidateCumTaDelta;
-                  this.projection = pVar;
+                  this.projection = newProjection;
                   this.MidPrice = this.LowPrice;
                   this.HighPrice = PriceUtil.Round(barData.Bars, this.MidPrice + this.projection);
                   this.LowPrice = PriceUtil.Round(barData.Bars, this.MidPrice - this.projection);

@@ -674,8 +674,8 @@ namespace Com.AuctionDashboard.UI {
 		{
 			CompositeComponent[] theComposites = new CompositeComponent[userComposites.Values.Count];
 			userComposites.Values.CopyTo(theComposites, 0);
-			foreach (CompositeComponent slctdComposite in theComposites) {
-				slctdComposite.Dispose();
+			foreach (CompositeComponent composite in theComposites) {
+				composite.Dispose();
 			}
 			deSerializedComposites = null;
 			updatePriceScaleVolumes();
@@ -781,35 +781,34 @@ namespace Com.AuctionDashboard.UI {
 				CompositeComponent rightOverlapComposite = null;
 				CompositeComponent leftOverlapComposite = null;
 				CompositeComponent containsComposite = null;
-				foreach (CompositeComponent slctdComposite in compositeComponents) {
-					var cmpst = slctdComposite;
-					if (newComposite.EndBarId < cmpst.Composite.StartBarId) {
+				foreach (CompositeComponent oldComposite in compositeComponents) {
+					if (newComposite.EndBarId < oldComposite.Composite.StartBarId) {
 						break;
 					} else {
-						if (newComposite.StartBarId > cmpst.Composite.EndBarId) {
+						if (newComposite.StartBarId > oldComposite.Composite.EndBarId) {
 							continue; // don't care
 						} else {
-							if (newComposite.StartBarId < cmpst.Composite.StartBarId) { // overlap left or contained
-								if (newComposite.EndBarId < cmpst.Composite.EndBarId - 1) {
-									leftOverlapComposite = cmpst; //overlap left
+							if (newComposite.StartBarId < oldComposite.Composite.StartBarId) { // overlap left or contained
+								if (newComposite.EndBarId < oldComposite.Composite.EndBarId - 1) {
+									leftOverlapComposite = oldComposite; //overlap left
 									break;
 								} else {
-									containedComposites.Add(cmpst); // old composite completely covered by the new one
+									containedComposites.Add(oldComposite); // old composite completely covered by the new one
 								}
 							} else {
-								if (newComposite.StartBarId > cmpst.Composite.StartBarId + 1) {
-									if (newComposite.EndBarId < cmpst.Composite.EndBarId - 1) {
-										containsComposite = cmpst; // old composite contains the new one, split it
+								if (newComposite.StartBarId > oldComposite.Composite.StartBarId + 1) {
+									if (newComposite.EndBarId < oldComposite.Composite.EndBarId - 1) {
+										containsComposite = oldComposite; // old composite contains the new one, split it
 										break;
 									} else {
-										rightOverlapComposite = cmpst; // overlap right
+										rightOverlapComposite = oldComposite; // overlap right
 									}
 								} else {
-									if (newComposite.EndBarId < cmpst.Composite.EndBarId - 1) {
-										leftOverlapComposite = cmpst; // overlap left
+									if (newComposite.EndBarId < oldComposite.Composite.EndBarId - 1) {
+										leftOverlapComposite = oldComposite; // overlap left
 										break;
 									} else {
-										containedComposites.Add(cmpst); // old composite completely covered by the new one
+										containedComposites.Add(oldComposite); // old composite completely covered by the new one
 									}
 								}
 							}
