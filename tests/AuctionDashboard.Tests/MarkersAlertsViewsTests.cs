@@ -218,6 +218,25 @@ namespace AuctionDashboard.Tests
 		}
 
 		[Fact]
+		public void TheChartScaleFormSetsTheLevelIIDepthAndRevertBringsBackTheFirstMode()
+		{
+			using (var host = new ChartHost())
+			{
+				host.OnUi(() => host.Ad.AdProps.Chart.LevelIIForceVisibleDepth = -1);
+				host.Run<AdActions.Settings_ChartScaleSettings>();
+				var form = host.OpenForm<AdChartScaleSettingsForm>();
+				host.OnUi(() => Control<RadioButton>(form, "liiRequireMinRange").PerformClick());
+				Assert.Equal(10, host.OnUi(() => host.Ad.AdProps.Chart.LevelIIForceVisibleDepth));
+				host.OnUi(() => Control<NumericUpDown>(form, "liiMinRange").Value = 20);
+				Assert.Equal(20, host.OnUi(() => host.Ad.AdProps.Chart.LevelIIForceVisibleDepth));
+				host.Press(form, "revertButton");
+				Assert.Equal(-1, host.OnUi(() => host.Ad.AdProps.Chart.LevelIIForceVisibleDepth));
+				Assert.True(host.OnUi(() => Control<RadioButton>(form, "liiAutoAdjust").Checked && !Control<RadioButton>(form, "liiRequireMinRange").Checked));
+				host.Press(form, "cancelButton");
+			}
+		}
+
+		[Fact]
 		public void CtrlWheelOnTheChartWidensTheBarSpace()
 		{
 			using (var host = new ChartHost())

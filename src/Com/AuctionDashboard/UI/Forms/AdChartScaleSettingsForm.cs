@@ -98,6 +98,7 @@ namespace Com.AuctionDashboard.UI.Forms {
 			this.barsAutoScaleNever.Checked = (this.Ad.AdProps.Chart.BarsAutoScaleMode == 0);
 
 			// LII trim radio buttons
+			this.liiMinRange.Value = this.initialMinRange;
 			if (this.liiAutoAdjust.Tag == null) {
 				this.liiAutoAdjust.Tag = this.Ad.AdProps.Chart.LevelIIForceVisibleDepth;
 			} else {
@@ -105,7 +106,6 @@ namespace Com.AuctionDashboard.UI.Forms {
 			}
 			this.liiAutoAdjust.Checked = (this.Ad.AdProps.Chart.LevelIIForceVisibleDepth == -1);
 			this.liiRequireMinRange.Checked = (this.Ad.AdProps.Chart.LevelIIForceVisibleDepth > 0);
-			this.liiMinRange.Value = this.initialMinRange;
 			this.liiShowEntireBook.Checked = (this.Ad.AdProps.Chart.LevelIIForceVisibleDepth == 0);
 
 			this.setControlsEnabled();
@@ -169,7 +169,8 @@ namespace Com.AuctionDashboard.UI.Forms {
 		void levelII_Click(object sender, EventArgs e) {
 
 			// Not sure if this will ever occur.
-			if (((RadioButton)sender).Checked) {
+			int depth = this.Ad.AdProps.Chart.LevelIIForceVisibleDepth;
+			if (sender == this.liiAutoAdjust ? depth == -1 : sender == this.liiShowEntireBook ? depth == 0 : depth > 0) {
 				return;
 			}
 
