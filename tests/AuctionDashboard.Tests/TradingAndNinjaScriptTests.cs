@@ -275,7 +275,7 @@ namespace AuctionDashboard.Tests
 				host.Play(ChartHost.Events(ChartHost.Tuesday, 11));
 				Assert.Equal(3, user.RealTimeBarUpdates);
 				Assert.Equal(6, user.BarVolume(user.CurrentBar));
-				Until(() => { lock (user.LiftLowers) return user.LiftLowers.Any(e => e.Price == 100.5 && !e.WasBid); }, "the ask lifted to 100.5 is published");
+				Until(() => { lock (user.LiftLowers) return user.LiftLowers.Any(e => e.Price == 100.5 && !e.WasBid && e.Lifted); }, "the ask lifted to 100.5 is published");
 				lock (user.LiftLowers) Assert.Contains(user.LiftLowers, e => e.Price == 100.0 && e.WasBid);
 			}
 		}

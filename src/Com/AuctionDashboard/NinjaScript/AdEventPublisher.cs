@@ -58,6 +58,7 @@ namespace Com.AuctionDashboard.NinjaScript
         {
             Price = evt.Price;
             WasBid = evt.MarketDataType == NinjaTrader.Data.MarketDataType.Bid;
+            Lifted = evt.Lifted;
         }
     }
 
