@@ -7,9 +7,11 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Com.AuctionDashboard;
 using Com.AuctionDashboard.Resources;
+using Com.AuctionDashboard.UI;
 using Com.AuctionDashboard.UI.Forms;
 using Com.CalriNo.MarketData;
 using Com.CalriNo.TickUpDownVolume;
+using Com.CalriNo.Util;
 using NinjaTrader.Data;
 using Xunit;
 using AuctionDashboardIndicator = NinjaTrader.Indicator.AuctionDashboard;
@@ -111,7 +113,7 @@ namespace AuctionDashboard.Tests
 		[Fact]
 		public void OnChartSettingsSavedWithTheChartComeBackWithTheIndicator()
 		{
-			using (var host = new ChartHost())
+			using (var host = new ChartHost(Events(Monday, 10).Concat(Events(Monday.AddMinutes(6), 10)).Concat(Events(Monday.AddMinutes(11), 10)).ToList(), Events(Tuesday, 10)))
 			{
 				host.OnUi(() =>
 				{
@@ -121,6 +123,10 @@ namespace AuctionDashboard.Tests
 				});
 				var ad = new AuctionDashboardIndicator();
 				ad.SerSettings = RoundTrip(host.Ad.SerSettings);
+				// a composite of bars 1 to 2 saved by an older version (as bar numbers) comes back as bars 1 to 2
+				var composites = new StringWriter();
+				new XmlSerializer(typeof(SerializableDictionary<int, int>)).Serialize(composites, new SerializableDictionary<int, int> { { 1, 2 } });
+				((Dictionary<string, string>)typeof(AdSettings).GetField("serialized", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ad.SerSettings))["AdComposites.Composites"] = composites.ToString();
 				host.Replay.Remove(host.Ad);
 				host.Replay.Add(ad);
 				Assert.True(ad.AdIsInitialized);
@@ -130,6 +136,9 @@ namespace AuctionDashboard.Tests
 				string prices;
 				Assert.True(ad.AdProps.TryGetSerialized("LifeCycleTests.Blob", out prices));
 				Assert.Equal("100.25", prices);
+				var restored = (System.Collections.IDictionary)typeof(AdComposites).GetField("userComposites", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ad.AdComposites);
+				Until(() => host.OnUi(() => restored.Count) == 1, "the saved composite comes back");
+				Assert.Equal(new[] { 1 }, host.OnUi(() => restored.Keys.Cast<int>().ToArray()));
 
 				// settings saved inside a larger document (a workspace of two charts) leave the rest of it to be read
 				var both = new XmlSerializer(typeof(AdSettings[]));

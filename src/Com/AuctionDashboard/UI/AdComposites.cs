@@ -1689,9 +1689,9 @@ namespace Com.AuctionDashboard.UI {
 			internal string CreateSerializableString()
 			{
 				StringBuilder stringBuilder = new StringBuilder();
-				stringBuilder.Append(Convert.ToString(StartTime));
+				stringBuilder.Append(StartTime.ToString("o"));
 				stringBuilder.Append("<br />");
-				stringBuilder.Append(Convert.ToString(EndTime));
+				stringBuilder.Append(EndTime.ToString("o"));
 				stringBuilder.Append("<br />");
 				stringBuilder.Append(Convert.ToString(StartBarId));
 				stringBuilder.Append("<br />");
