@@ -207,6 +207,7 @@ namespace Com.AuctionDashboard.Strategies
       private Int64 taDelta;
       private Int64 taDeltaVolume;
       private Double avgTaDeltaPerPriceRangeCount;
+      private Double? barTaDeltaPerPriceRange;
 
       internal static ICompositeTrueAuctionDelta CreateCompositeInstance(IEnumerable<ITrueAuctionDelta> bars, Double priceRange)
       {
@@ -232,6 +233,7 @@ namespace Com.AuctionDashboard.Strategies
         this.PriorBarTaDelta = this.Clone();
         closingBar.Tag(BarTaDeltaKey, this.PriorBarTaDelta);
         this.zeros.Clear();
+        this.barTaDeltaPerPriceRange = null;
         this.taDelta = 0;
         this.taDeltaVolume = 0;
         this.PriceRange = 0;
@@ -250,8 +252,9 @@ namespace Com.AuctionDashboard.Strategies
 
         if (this.PriceRange > 0) {
           this.AvgTaDeltaPerPriceRange *= this.avgTaDeltaPerPriceRangeCount;
-          this.AvgTaDeltaPerPriceRange += Math.Abs(this.taDelta) / this.PriceRange;
-          this.AvgTaDeltaPerPriceRange /= (this.avgTaDeltaPerPriceRangeCount += 1.0);
+          this.AvgTaDeltaPerPriceRange += Math.Abs(this.taDelta) / this.PriceRange - (this.barTaDeltaPerPriceRange ?? 0);
+          this.AvgTaDeltaPerPriceRange /= (this.avgTaDeltaPerPriceRangeCount += this.barTaDeltaPerPriceRange.HasValue ? 0 : 1.0);
+          this.barTaDeltaPerPriceRange = Math.Abs(this.taDelta) / this.PriceRange;
         }
 
         if (this.AvgTaDeltaPerPriceRange > 0 && this.PriceRange > 0 && bar.Count != 0) {
