@@ -1413,7 +1413,7 @@ namespace Com.AuctionDashboard.UI
             return new SizeF (xScale * size.Width, yScale * size.Height);
         }
 
-        internal void DpiScaleSize (SizeF size)
+        internal void DpiScaleSize (ref SizeF size)
         {
             size.Width *= xScale;
             size.Height *= yScale;
