@@ -3308,6 +3308,12 @@ namespace Com.AuctionDashboard.Resources {
             }
         }
 
+        internal static string Strategies_LargeTradeVolumeLevels_IsEnabled_Text {
+            get {
+                return ResourceManager.GetString("Strategies_LargeTradeVolumeLevels_IsEnabled_Text", resourceCulture);
+            }
+        }
+
         internal static string Strategies_MvpVolumeLevels_IsEnabled_Text {
             get {
                 return ResourceManager.GetString("Strategies_MvpVolumeLevels_IsEnabled_Text", resourceCulture);

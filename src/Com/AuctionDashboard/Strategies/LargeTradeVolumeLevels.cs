@@ -163,7 +163,9 @@ namespace Com.AuctionDashboard.Strategies
 
 		internal void InsertContextMenuItems(System.Windows.Forms.ContextMenuStrip contextMenu)
 		{
-			contextMenu.Items.Add(Ad.AdActions.GetAction(typeof(Strategies_MvpVolumeLevels_IsEnabled)).CreateToolStripMenuItem());
+			var isEnabledItem = new System.Windows.Forms.ToolStripMenuItem(AdResources.Strategies_LargeTradeVolumeLevels_IsEnabled_Text) { Checked = IsEnabled };
+			isEnabledItem.Click += (sender, e) => { IsEnabled = !IsEnabled; };
+			contextMenu.Items.Add(isEnabledItem);
 
 			var thresholdLabel = new System.Windows.Forms.ToolStripLabel(100.ToString("0;0;0"));
 			thresholdLabel.AutoSize = true;
